@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// It has no members, so attaching it adds no behaviour.
+/// </summary>
+public class PublicChatPanelManagerScript : MonoBehaviour {}
