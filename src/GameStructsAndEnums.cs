@@ -113,3 +113,51 @@ using System.Collections.Generic;
         public string cardData;
         public string receiverID;
     }
+
+    /// <summary>
+    /// Table state sent to one player who joins mid-hand: the dealer card and the pot.
+    /// </summary>
+    public class PrivateMessage
+    {
+        public string receiverID;
+        public int dealerCardNum;
+        public long totalPotAmount;
+    }
+
+    /// <summary>
+    /// Kind of a ServerChat message. It travels as its number, so the order must not change.
+    /// </summary>
+    public enum NetworkMessageState
+    {
+        Chat,
+        Tip,
+        Gift,
+        Winner,
+        InitialCards,
+        CountDounStart,
+        HighCardUserDeclare,
+        GenerateDealerCard,
+        GameStarterUser,
+        UserCustomDataUpdatedMessage,
+        PrivateMessage,
+        ChangeDealer,
+        FBFriendInvitation,
+        FBInvitationReject,
+        ConnectNotification
+    }
+
+    /// <summary>
+    /// Scene numbers: Login is the guest scene, Home the Facebook lobby.
+    /// </summary>
+    public enum GameLevel
+    {
+        Splash = 0,
+        Login = 1,
+        Home = 2
+    }
+
+    public enum ApplicationEnvironment
+    {
+        Development,
+        Production
+    }

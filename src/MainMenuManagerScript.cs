@@ -1,9 +1,7 @@
-using appwarp;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Collections;
 using System.Collections.Generic;
-using tag.enums;
 using tag.network.appwarp;
 using UnityEngine;
 

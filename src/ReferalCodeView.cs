@@ -1,5 +1,4 @@
 using UnityEngine;
-using AssemblyCSharp;
 public class ReferalCodeView : MonoBehaviour {
 		public		UIInput					referalCode;
 		public		UILabel					errorMessage;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using AssemblyCSharp;
 using tag.network.appwarp;
 public class SettingsView : MonoBehaviour {
 		public UIToggle soundToggle;

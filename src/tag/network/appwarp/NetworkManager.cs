@@ -951,6 +951,7 @@ namespace tag.network.appwarp
         public void onUserJoinedLobby(LobbyData eventObj, string username)
         {
             Log("onUserJoinedLobby : " + username);
+            RaiseOnNewUserJoinedLobby(username);
         }
 
         public void onUserChangeRoomProperty(RoomData roomData, string sender, Dictionary<string, object> properties, Dictionary<string, string> lockedPropertiesTable)
