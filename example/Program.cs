@@ -1,6 +1,8 @@
 // The start: does the engine's part. It loads scene 0, runs frames in real time, and takes the
 // player's typed commands from standard input, one a line (see README).
 using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -16,9 +18,16 @@ public static class Program
 		Scenes.Install();
 		Engine.LoadLevel(0);
 		Run(0.5f);
-		string line;
-		while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+		// Frames go on while the player thinks; each typed line is taken between two frames.
+		var lines = new BlockingCollection<string>();
+		new Thread(() => { for (string l; (l = Console.ReadLine()) != null;) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();
+		while (!Engine.QuitRequested && !lines.IsCompleted)
 		{
+			if (!lines.TryTake(out string line, (int)(FrameTime * 1000)))
+			{
+				Engine.Frame(FrameTime);
+				continue;
+			}
 			if (line.Trim().Length == 0 || line.TrimStart().StartsWith("#")) continue;
 			Console.WriteLine("> " + line.Trim());
 			Command(line.Trim());
@@ -62,11 +71,11 @@ public static class Program
 		}
 	}
 
-	/// <summary>An active object with that name, or else with that tag.</summary>
+	/// <summary>An object on the screen (else an active one) with that name, or else with that tag.</summary>
 	public static GameObject Find(string name)
 	{
-		GameObject found = Engine.SceneObjects().FirstOrDefault(o => o.activeInHierarchy && o.name == name)
-			?? Engine.SceneObjects().FirstOrDefault(o => o.activeInHierarchy && o.CompareTag(name));
+		List<GameObject> shown = InOrder().Where(Visible).Concat(InOrder().Where(o => o.activeInHierarchy)).ToList();
+		GameObject found = shown.FirstOrDefault(o => o.name == name) ?? shown.FirstOrDefault(o => o.CompareTag(name));
 		if (found == null) throw new ArgumentException("no active object named " + name);
 		return found;
 	}
@@ -130,14 +139,26 @@ public static class Program
 		return o.activeInHierarchy;
 	}
 
-	/// <summary>Every text on the screen, then the open panels.</summary>
+	/// <summary>The scene's objects, each followed by its children in their order.</summary>
+	static IEnumerable<GameObject> InOrder()
+	{
+		return Engine.SceneObjects().Where(o => o.transform.parent == null).SelectMany(Tree);
+	}
+
+	static IEnumerable<GameObject> Tree(GameObject o)
+	{
+		return new[] { o }.Concat(Enumerable.Range(0, o.transform.childCount).SelectMany(i => Tree(o.transform.GetChild(i).gameObject)));
+	}
+
+	/// <summary>Every text and picture on the screen, then the open panels.</summary>
 	public static void Show()
 	{
-		foreach (GameObject o in Engine.SceneObjects().Where(Visible))
+		foreach (GameObject o in InOrder().Where(Visible))
 		{
-			string text = o.GetComponent<TextMesh>()?.text ?? o.GetComponent<UILabel>()?.text;
+			Sprite sprite = o.GetComponent<SpriteRenderer>()?.sprite;
+			string text = o.GetComponent<TextMesh>()?.text ?? o.GetComponent<UILabel>()?.text ?? (sprite != null ? "[" + sprite.name + "]" : null);
 			if (!string.IsNullOrEmpty(text)) Console.WriteLine((o.transform.parent != null ? o.transform.parent.name + "/" : "") + o.name + ": " + text.Replace("\n", " | "));
 		}
-		Console.WriteLine("panels: " + string.Join(", ", Engine.SceneObjects().Where(o => Visible(o) && o.name.Contains("Panel")).Select(o => o.name)));
+		Console.WriteLine("panels: " + string.Join(", ", InOrder().Where(o => Visible(o) && o.name.Contains("Panel")).Select(o => o.name)));
 	}
 }
