@@ -79,16 +79,6 @@ public class ApiData : MonoBehaviour {
 			Consts.totalHandsWon = totalHandsWon;
 
 
-			List<object> referencesList = dataDictionary[Constants.REFERENCES] as List<object>; 
-			if(referencesList.Count > 0 ){
-				for(int index = 0 ; index < referencesList.Count ; index++){
-					Debug.Log ("Reference  : " + referencesList[index]);
-				}
-				FriendsReferencePanel.referencesList = referencesList;
-				Consts.initializeChipsValue(totalChips);
-				FBSceneInfoManager.getInstance().friendsReferencesPanel.SetActive(true);
-			}
-
 			if(message == Constants.MESSAGE_FIRST_TIME){
 				//set initial chips here
 				totalChips = Constants.INITIAL_CHIPS_ON_FIRST_TIME;
@@ -110,6 +100,17 @@ public class ApiData : MonoBehaviour {
 				FacebookLoginScript.Instance.ShowDailyBonusPanel(bonusValue);
 				//initialize initial chips to Globlle and playerpref
 				Consts.initializeChipsValue(totalChips);
+			}
+
+			// After the daily bonus, so the references panel adds its chips to the chips with the bonus.
+			List<object> referencesList = dataDictionary[Constants.REFERENCES] as List<object>; 
+			if(referencesList.Count > 0 ){
+				for(int index = 0 ; index < referencesList.Count ; index++){
+					Debug.Log ("Reference  : " + referencesList[index]);
+				}
+				FriendsReferencePanel.referencesList = referencesList;
+				Consts.initializeChipsValue(totalChips);
+				FBSceneInfoManager.getInstance().friendsReferencesPanel.SetActive(true);
 			}
 
 			FacebookLoginScript.Instance.OnChipsDataReceived(totalChips);

@@ -49,7 +49,8 @@ public class FacebookLoginScript : MonoBehaviour {
 
 	/// <summary>
 	/// The home scene loaded again: its lobby is new, so the profile, the friends and the chips
-	/// (a second web API login answers Today, with the chips) are fetched for it.
+	/// (a second web API login answers Today, with the chips) are fetched for it. A copy that has
+	/// not started yet also hears this; its Start does the fetching.
 	/// </summary>
 	void OnLevelWasLoaded (int level) {
 		if (Instance == this && isStarted && level == (int)GameLevel.Home) {
