@@ -440,7 +440,8 @@ public static partial class Scenes
 		game.localInfoText = Text("LocalInfo", table);
 		game.potValue = Text("PotValue", table);
 		game.potValue.transform.position = new Vector3(0, 1, 0);
-		game.potAmount = Text("PotAmount", table);
+		// The pot a mid-hand joiner is told (SetTableConstraints) shows, and is cleared, on the same text.
+		game.potAmount = game.potValue;
 		game.spriteCollection1 = Suit("Heart");
 		game.spriteCollection2 = Suit("Club");
 		game.spriteCollection3 = Suit("Diamond");

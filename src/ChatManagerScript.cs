@@ -174,8 +174,13 @@ public class ChatManagerScript : MonoBehaviour {
 
 	public void addPDMTOListIfRequire() {
 		int numberOFPreValue = DataManagerScript.getNumberOfMessageInPublicMessage();
-		// The stored count is the highest index, so the loop is inclusive. The default 9 loads
-		// PDM_0 to PDM_9, and a stored -1 loads nothing.
+		// A list kept by an earlier run replaces the scene's messages, so removals are kept too.
+		if (PlayerPrefs.HasKey("NumberOfMessageInPublicMessage")) {
+			foreach (Transform row in scrollViewParent.transform) Destroy(row.gameObject);
+			pdmList.Clear();
+		}
+		// The stored count is the highest index, so the loop is inclusive: a stored 9 loads PDM_0
+		// to PDM_9, and a stored -1 loads nothing.
 		if ((pdmList.Count-1)<numberOFPreValue) {
 			for (int i = pdmList.Count;i <= numberOFPreValue;i++) {
 				addNewPdmFromStored(DataManagerScript.getPDMOnIndex(i),i);
@@ -209,6 +214,8 @@ public class ChatManagerScript : MonoBehaviour {
 		clickedGameObject.transform.parent = null;
 		clickedGameObject.SetActive (false);
 		Destroy (clickedGameObject);
+		// The rows after it move up one index, and clickedOnPredefinePDM reads the index from the name.
+		foreach (Transform row in scrollViewParent.transform) row.name = string.Empty + pdmList.IndexOf(row.GetComponent<UILabel>().text);
 		scrollViewParent.GetComponent<UIGrid>().repositionNow = true;
 		refreshAllPlayerPrefsForList ();
 	}

@@ -134,6 +134,7 @@ public class TutorialManager : MonoBehaviour {
     }
 
     public void OnPack() {
+        StopCoroutine("StartTimer");
         PlayWinnerAnimation(robotObject.transform.position);
     }
 

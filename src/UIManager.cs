@@ -43,15 +43,15 @@ public class UIManager : MonoBehaviour {
     }
 
     void CheckForSwipe() {
+        // A left swipe over 150 pixels opens the leaderboard, unless the mask panel shows another
+        // panel; a right swipe closes it (the open leaderboard shows the mask itself).
         if (!InGameUIManagerScript.instance.maskPanel.activeSelf) {
-            // A left swipe over 150 pixels opens the leaderboard and a right swipe closes it;
-            // swipes are ignored while the mask panel is shown.
             if (touchStartPosition.x - touchEndPosition.x > 150 && FB.IsLoggedIn && !LeaderboardManager.instance.isLeaderboardActivated) {
                 LeaderboardManager.instance.OnClickOnArrow();
             }
-            if (touchStartPosition.x - touchEndPosition.x < -150 && FB.IsLoggedIn && LeaderboardManager.instance.isLeaderboardActivated) {
-                LeaderboardManager.instance.OnClickOnArrow();
-            }
+        }
+        if (touchStartPosition.x - touchEndPosition.x < -150 && FB.IsLoggedIn && LeaderboardManager.instance.isLeaderboardActivated) {
+            LeaderboardManager.instance.OnClickOnArrow();
         }
     }
 

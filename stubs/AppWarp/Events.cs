@@ -57,17 +57,21 @@ namespace com.shephertz.app42.gaming.multiplayer.client.events
     public class LiveRoomInfoEvent
     {
         private readonly byte result;
+        private readonly RoomData data;
         private readonly string[] joinedUsers;
         private readonly Dictionary<string, object> properties;
 
-        public LiveRoomInfoEvent(byte result, string[] joinedUsers, Dictionary<string, object> properties)
+        public LiveRoomInfoEvent(byte result, RoomData data, string[] joinedUsers, Dictionary<string, object> properties)
         {
             this.result = result;
+            this.data = data;
             this.joinedUsers = joinedUsers;
             this.properties = properties;
         }
 
         public byte getResult() => result;
+        /// <summary>The room the info is about.</summary>
+        public RoomData getData() => data;
         /// <summary>Users in the room in join order; null when nobody has joined.</summary>
         public string[] getJoinedUsers() => joinedUsers;
         public Dictionary<string, object> getProperties() => properties;

@@ -185,7 +185,7 @@ namespace com.shephertz.app42.gaming.multiplayer.client
 
         private static RoomEvent RoomError(string roomId) => new RoomEvent(Error, new RoomData(roomId, null, null));
 
-        private static LiveRoomInfoEvent RoomInfoError() => new LiveRoomInfoEvent(Error, null, new Dictionary<string, object>());
+        private static LiveRoomInfoEvent RoomInfoError() => new LiveRoomInfoEvent(Error, new RoomData(null, null, null), null, new Dictionary<string, object>());
 
         /// <summary>Writes one request line; when there is no connection, queues onError instead.</summary>
         private bool Send(WarpMessage request, Action onError, bool connecting = false)
@@ -282,8 +282,8 @@ namespace com.shephertz.app42.gaming.multiplayer.client
                 case "onSubscribeRoomDone": Each(roomListeners, l => l.onSubscribeRoomDone(new RoomEvent(r, m.Room()))); break;
                 case "onJoinRoomDone": Each(roomListeners, l => l.onJoinRoomDone(new RoomEvent(r, m.Room()))); break;
                 case "onLeaveRoomDone": Each(roomListeners, l => l.onLeaveRoomDone(new RoomEvent(r, m.Room()))); break;
-                case "onGetLiveRoomInfoDone": Each(roomListeners, l => l.onGetLiveRoomInfoDone(new LiveRoomInfoEvent(r, m.Strings("users"), m.Props("props")))); break;
-                case "onUpdatePropertyDone": Each(roomListeners, l => l.onUpdatePropertyDone(new LiveRoomInfoEvent(r, m.Strings("users"), m.Props("props")))); break;
+                case "onGetLiveRoomInfoDone": Each(roomListeners, l => l.onGetLiveRoomInfoDone(new LiveRoomInfoEvent(r, m.Room(), m.Strings("users"), m.Props("props")))); break;
+                case "onUpdatePropertyDone": Each(roomListeners, l => l.onUpdatePropertyDone(new LiveRoomInfoEvent(r, m.Room(), m.Strings("users"), m.Props("props")))); break;
                 case "onSendChatDone": Each(chatListeners, l => l.onSendChatDone(r)); break;
                 case "onSendPrivateChatDone": Each(chatListeners, l => l.onSendPrivateChatDone(r)); break;
                 case "onUserJoinedLobby": Each(notifyListeners, l => l.onUserJoinedLobby(new LobbyData(), m.Text("user"))); break;

@@ -44,7 +44,8 @@ namespace StandInServer
 
         private readonly HttpListener listener = new HttpListener();
         private readonly string dataFile;
-        private readonly State state;
+        private State state;
+        private DateTime loaded;   // the file's write time when last read or written
         private readonly object gate = new object();
 
         public int Port { get; }
@@ -53,9 +54,15 @@ namespace StandInServer
         {
             Port = port;
             this.dataFile = dataFile;
+            Load();
+        }
+
+        private void Load()
+        {
             state = File.Exists(dataFile)
                 ? JsonConvert.DeserializeObject<State>(File.ReadAllText(dataFile)) ?? new State()
                 : new State();
+            loaded = File.Exists(dataFile) ? File.GetLastWriteTimeUtc(dataFile) : default;
         }
 
         /// <summary>Listens on http://127.0.0.1:{port}/; port 0 picks a free one.</summary>
@@ -138,6 +145,11 @@ namespace StandInServer
         private JObject Answer(string path, System.Collections.Specialized.NameValueCollection form)
         {
             bool Is(string end) => path.EndsWith("/" + end, StringComparison.OrdinalIgnoreCase);
+
+            // The file edited by hand meanwhile (a player's LastLoginDay) is read again, as an edit
+            // of the service's database would be seen by its next request.
+            if (File.Exists(dataFile) && File.GetLastWriteTimeUtc(dataFile) != loaded)
+                Load();
 
             if (Is("user/CurrentTime"))
                 return Reply("success", "", new JObject { ["CurrentTime"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) });
@@ -255,6 +267,7 @@ namespace StandInServer
             string temp = dataFile + ".tmp";
             File.WriteAllText(temp, JsonConvert.SerializeObject(state, Formatting.Indented));
             File.Move(temp, dataFile, true);
+            loaded = File.GetLastWriteTimeUtc(dataFile);
         }
     }
 }

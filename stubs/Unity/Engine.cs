@@ -376,7 +376,7 @@ namespace UnityEngine
 			{
 				bool more;
 				try { more = r.stack.Peek().MoveNext(); }
-				catch (Exception e) { Report(e); more = false; r.stack.Clear(); }
+				catch (Exception e) { Report(e); r.stack.Clear(); break; }
 				if (!more)
 				{
 					r.stack.Pop();

@@ -53,14 +53,21 @@ public class UIValueWidget<T> : UIWidget
 		get { return current; }
 		set
 		{
+			value = Limit(value);
 			if (EqualityComparer<T>.Default.Equals(current, value)) return;
 			current = value;
 			foreach (EventDelegate d in onChange) Engine.Call(d.target, d.methodName);
 		}
 	}
+
+	protected virtual T Limit(T value) { return value; }
 }
 
-public class UISlider : UIValueWidget<float> { }
+/// <summary>Its value is kept within 0 to 1, as NGUI's.</summary>
+public class UISlider : UIValueWidget<float>
+{
+	protected override float Limit(float value) { return Mathf.Clamp01(value); }
+}
 
 public class UIToggle : UIValueWidget<bool> { }
 

@@ -671,8 +671,8 @@ namespace tag.network.appwarp
                 // list raises onGetAllRooms with null, not an empty array.
                 if (eventObj.getRoomIds().Length > 0)
                 {
-                    // The discovered count is recorded but the room-detail replies go through
-                    // onGetLiveRoomInfoDone. Nothing in this class fills allRooms.
+                    // The discovered count is recorded; the room-detail replies come through
+                    // onGetLiveRoomInfoDone, which fills allRooms.
                     totalRoomDiscovered = eventObj.getRoomIds().Length;
                     string[] rooms = new string[eventObj.getRoomIds().Length];
                     for (int i = 0; i < eventObj.getRoomIds().Length; i++)
@@ -843,6 +843,18 @@ namespace tag.network.appwarp
             Log("onGetLiveRoomInfoDone : " + eventObj.getResult());
             if (eventObj != null)
             {
+                // While GetAllRooms gathers its list, each answer is one room of it, not the
+                // current room; the last one hands on the whole list.
+                if (totalRoomDiscovered > 0)
+                {
+                    allRooms.Add(new Room(eventObj.getData().getId(), eventObj.getData().getName()));
+                    if (allRooms.Count == totalRoomDiscovered)
+                    {
+                        totalRoomDiscovered = 0;
+                        RaiseOnGetAllRooms(allRooms.ToArray());
+                    }
+                    return;
+                }
                 if (eventObj.getJoinedUsers() != null)
                 {
                     // Each joined user's custom data is requested one at a time, and each answer

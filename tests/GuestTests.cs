@@ -1,0 +1,106 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>Scene 1: the guest's start by the web API's date, the avatar, click to play and back; the web service call.</summary>
+public class GuestTests
+{
+	static readonly int today = DateTime.Now.Day;
+	static readonly int anotherDay = today == 1 ? 2 : today - 1;
+
+	/// <summary>Plays as a guest whose prefs hold that last login day and chips (0: never played).</summary>
+	static void PlayAsGuest(int lastLoginDay, string chips = null)
+	{
+		var prefs = new Dictionary<string, object> { ["CutPatti_LastLoginDate"] = lastLoginDay };
+		if (chips != null) prefs["Chips"] = chips;
+		Game.Start(prefs: prefs);
+		Game.Do("tap PlayAsAGuest");
+	}
+
+	[Fact]
+	public void AFirstTimeGuestGetsFiftyThousandChipsAndTheSameDayGoesToTheTable()
+	{
+		PlayAsGuest(0);
+		Game.Until(() => Game.Shown("FirstTimePanel"), "the first-time panel");
+		Assert.False(Game.Shown("LoadingPanel"));
+		Assert.Equal("50000", DataManagerScript.getChips());
+		Assert.Equal(today, DataManagerScript.getLastLoginDate());
+
+		PlayAsGuest(today, "70000");
+		Game.Level(3);
+		Assert.Equal("70000", DataManagerScript.getChips());
+	}
+
+	[Fact]
+	public void ANewDayAddsADailyBonusOfTenToTwentyThousandChips()
+	{
+		// A tenth to a seventh of the chips, in thousands, kept within 10000..20000.
+		foreach (var (chips, least, most) in new[] { (2000L, 10000L, 10000L), (120000L, 12000L, 16000L), (1000000L, 20000L, 20000L) })
+		{
+			PlayAsGuest(anotherDay, chips.ToString());
+			Game.Until(() => Game.Shown("DailyBonusPanel"), "the daily bonus");
+			long bonus = long.Parse(Game.Live<DailyBonusPanel>().message.text);
+			Assert.InRange(bonus, least, most);
+			Assert.Equal(0, bonus % 1000);
+			Assert.Equal((chips + bonus).ToString(), DataManagerScript.getChips());
+			Assert.Equal(today, DataManagerScript.getLastLoginDate());
+		}
+		Game.Do("call DailyBonusPanel.OnClose");
+		Game.Level(3);
+	}
+
+	[Fact]
+	public void PickAnAvatarAndClickToPlayKeepsThemAndOpensTheTable()
+	{
+		PlayAsGuest(0);
+		Game.Until(() => Game.Shown("FirstTimePanel"), "the first-time panel");
+		Game.Do("call MainMenuScript.OnSelectAvatar 2", "type PlayerNameInput Gita", "tap ClickToPlay");
+		Game.Level(3);
+		Assert.Equal(2, DataManagerScript.getCurrentPlayerIndex());
+		Assert.Equal("Gita", DataManagerScript.getCurrentPlayerName());
+	}
+
+	[Fact]
+	public void EscapeGoesBackToTheMenuExceptWhileLoading()
+	{
+		string api = Environment.GetEnvironmentVariable("GAME_API");
+		try
+		{
+			// No answer to the date request: the loading panel stays.
+			Environment.SetEnvironmentVariable("GAME_API", "http://127.0.0.1:1");
+			PlayAsGuest(0);
+			Game.Run(0.5f);
+			Assert.Equal(1, Application.loadedLevel);
+			Assert.True(Game.Shown("LoadingPanel"));
+			Game.Do("key Escape", "wait 0.5");
+			Assert.Equal(1, Application.loadedLevel);
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("GAME_API", api);
+		}
+		PlayAsGuest(0);
+		Game.Until(() => Game.Shown("FirstTimePanel"), "the first-time panel");
+		Game.Do("key Escape");
+		Game.Level(0);
+	}
+
+	[Fact]
+	public void WebServiceManagerHandsTheAnswerOfAGetOrAFormPostToTheCallback()
+	{
+		Game.Start();
+		WebServiceManager service = Singleton<WebServiceManager>.Instance;
+		Assert.Equal("API_DATA", service.name);
+		service.url = "http://game-server.example/Unity/CutPatti/";
+		WWW answer = null;
+		service.CallService("user/CurrentTime", www => answer = www);
+		Game.Until(() => answer != null, "the GET's answer");
+		Assert.Contains(DateTime.Now.ToString("yyyy-MM-dd"), answer.text);
+
+		answer = null;
+		WWWForm form = new WWWForm();
+		form.AddField("FacebookID", "no-such-player");
+		service.CallService("user/get_chips", form, www => answer = www);
+		Game.Until(() => answer != null, "the POST's answer");
+		Assert.Contains("No player with FacebookID no-such-player", answer.text);
+	}
+}
