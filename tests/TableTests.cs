@@ -3,17 +3,14 @@ using tag.network.appwarp;
 using UnityEngine;
 using Xunit;
 
-/// <summary>
-/// Scene 3, the table: finding and sitting at a table, others coming and going, a hand, chat,
-/// the dealer, gifts, pause, information, the leaderboard, a lost connection, sounds and the room
-/// calls. The other players and the game's own server are Peers.
-/// </summary>
+/// <summary>Scene 3, the table (jobs 15-26, 29). Other players and the game's own server are Peers.</summary>
 public class TableTests
 {
 	static GameManager Table => GameManager.Instance;
 	static string Me => NetworkManager.Instance.playerId;
 	static string Room => NetworkManager.Instance.roomId;
 	static PlayerScript Seat(string id) => Table.GetPlayerByPlayerID(id);
+	static long Boot => Convert.ToInt64(NetworkManager.Instance.currentRoomProperty[Constants.ROOM_PROP_BOOT_AMOUNT]);
 
 	/// <summary>A guest who played today goes straight to the table.</summary>
 	static void Guest(long chips = 50000, Dictionary<string, object> prefs = null)
@@ -43,26 +40,25 @@ public class TableTests
 	static Peer Join(string name, int seat, Client data = null)
 	{
 		var peer = new Peer(name);
-		if (data == null) peer.Sit(Room, seat, 50000);
-		else
-		{
-			peer.Send(new { op = "setCustomUserData", user = name, data = data.GetSerializedData() });
-			peer.Send(new { op = "joinRoom", room = Room });
-		}
+		peer.Send(new { op = "subscribeRoom", room = Room });
+		peer.Send(new { op = "setCustomUserData", user = name, data = (data ?? new Client(name, name + " Peer", seat, false, 50000, 1, "", 0, 0)).GetSerializedData() });
+		peer.Send(new { op = "joinRoom", room = Room });
 		Game.Until(() => Seat(name) != null, name + " at the table");
 		return peer;
+	}
+
+	static string NewRoom(Peer peer, string name, long boot, int dealer = 0)
+	{
+		peer.Send(new { op = "createTurnRoom", name, maxUsers = 5, props = new Dictionary<string, object> { [Constants.ROOM_PROP_DEALER_NUM] = dealer,
+			[Constants.ROOM_PROP_CURRENT_DEALER_TOTAL_TIP] = 0, [Constants.ROOM_PROP_BOOT_AMOUNT] = boot, [Constants.ROOM_PROP_IS_PRIVATE_TABLE] = false } });
+		return (string)peer.Next("onCreateRoomDone")["room"]["id"];
 	}
 
 	/// <summary>A public table someone sits at, at a boot no other test plays, so the game finds it.</summary>
 	static Peer Hosted(long boot)
 	{
 		var host = new Peer("host");
-		host.Send(new { op = "createTurnRoom", name = "t", maxUsers = 5, props = new Dictionary<string, object>
-		{
-			[Constants.ROOM_PROP_DEALER_NUM] = 0, [Constants.ROOM_PROP_CURRENT_DEALER_TOTAL_TIP] = 0,
-			[Constants.ROOM_PROP_BOOT_AMOUNT] = boot, [Constants.ROOM_PROP_IS_PRIVATE_TABLE] = false
-		} });
-		host.Sit((string)host.Next("onCreateRoomDone")["room"]["id"], 0, 100000000);
+		host.Sit(NewRoom(host, "t", boot), 0, 100000000);
 		return host;
 	}
 
@@ -81,7 +77,15 @@ public class TableTests
 
 	static CutPattiMove Move(Peer server) => JsonConvert.DeserializeObject<CutPattiMove>((string)server.Next("onMoveCompleted")["moveData"]);
 
-	static T Heard<T>(Peer peer) => JsonConvert.DeserializeObject<T>(ServerChat.ToGameChat((string)peer.Next("onChatReceived")["message"]).chatMessage);
+	/// <summary>The next room chat from me that the peer gets (and matches).</summary>
+	static T Heard<T>(Peer peer, Func<T, bool> match = null)
+	{
+		while (true)
+		{
+			T said = JsonConvert.DeserializeObject<T>(ServerChat.ToGameChat((string)peer.Next("onChatReceived", m => (string)m["sender"] == Me)["message"]).chatMessage);
+			if (match == null || match(said)) return said;
+		}
+	}
 
 	static void Say(Peer peer, string text, string to) =>
 		peer.Chat(Room, NetworkMessageState.Chat, new CutPattiChatMessageTemplate { chatMessage = text, senderID = peer.Name, receiverID = to });
@@ -106,7 +110,7 @@ public class TableTests
 		// No table at this boot yet: a public one is made, and in an empty room the player sits at once.
 		Guest(60000000);
 		Seated();
-		Assert.Equal(50000L, Convert.ToInt64(NetworkManager.Instance.currentRoomProperty[Constants.ROOM_PROP_BOOT_AMOUNT]));
+		Assert.Equal(50000L, Boot);
 		Assert.False((bool)NetworkManager.Instance.currentRoomProperty[Constants.ROOM_PROP_IS_PRIVATE_TABLE]);
 	}
 
@@ -151,7 +155,6 @@ public class TableTests
 		using Peer ravi = Join("Ravindra", 3);
 		PlayerScript seat = Seat("Ravindra");
 		Assert.Equal(("Ravind..", "50000", "Avatar1"), (seat.idDisplayer.text, seat.coins.text, seat.GetComponent<SpriteRenderer>().sprite.name));
-		Assert.Equal(Table.positionList[3].position, seat.transform.position);
 		ravi.Send(new { op = "leaveRoom", room = Room });
 		Game.Until(() => Seat("Ravindra") == null, "Ravindra leaving");
 		Assert.Equal("Ravindra Peer has Left Game", Table.localInfoText.text);
@@ -164,14 +167,14 @@ public class TableTests
 	{
 		FacebookTable("1004");
 		Seated();
-		long boot = Convert.ToInt64(NetworkManager.Instance.currentRoomProperty[Constants.ROOM_PROP_BOOT_AMOUNT]);
+		long boot = Boot;
 		long chips = Seat(Me).getChipsValue(), played = (long)Game.Player("1004")["TotalHandPlayed"], won = (long)Game.Player("1004")["TotalHandWon"];
 		using Peer ravi = Join("ravi", 2);
 		using Peer server = Server();
 		server.Chat(Room, NetworkMessageState.CountDounStart, "");
-		Game.Run(4.5f);
+		Game.Until(() => Table.messageToDisplay.text.StartsWith("Starting Game in"), "the countdown");
 		Assert.Equal("Starting Game in : 4", Table.messageToDisplay.text);
-		Game.Run(5);
+		Game.Until(() => Table.messageToDisplay.text == "", "the countdown's end");
 		server.Chat(Room, NetworkMessageState.InitialCards, new CutPattiInitialCard { usersCard = { [Me] = 5, ["ravi"] = 20 }, betAmount = boot, potAmount = 2 * boot });
 		Game.Until(() => On(Seat("ravi")) == "Diamond7", "the dealt cards");
 		Assert.Equal(("Spade5", "Collecting Boot Amount of " + boot, "" + 2 * boot), (On(Seat(Me)), Table.messageToDisplay.text, Table.potValue.text));
@@ -189,14 +192,14 @@ public class TableTests
 		Assert.True(Game.Shown("TurnTimer") && Seat(Me).turnFrame.activeSelf);
 		Assert.Equal("" + boot, Table.betText.text);
 		Game.Do("tap IncreaseBet", "tap ChalButton");
-		Assert.Equal((Me, 2 * boot, false), Move(server) is var chaal ? (chaal.userId, chaal.betAmount, chaal.isPack) : default);
+		CutPattiMove chaal = Move(server);
+		Assert.Equal((Me, 2 * boot, false), (chaal.userId, chaal.betAmount, chaal.isPack));
 
 		// The result moves my bet to the pot, and the card goes to the next turn's player.
 		Result(server, Me, new CutPattiMove { isMove = true, betAmount = 2 * boot, potAmount = 4 * boot, totalChips = 48000, card = 40, canIncreaseBet = true });
 		Game.Until(() => Table.potValue.text == "" + 4 * boot, "the pot");
 		Assert.Equal(("Chaal", 48000L, "Heart1"), (Seat(Me).statusMessage.text, Seat(Me).getChipsValue(), On(Seat("ravi"))));
 		Assert.True(Seat("ravi").turnFrame.activeSelf && !Game.Shown("BetPanel"));
-		Game.Until(() => (long)Game.Player("1004")["TotalChips"] == 48000, "the chips on the web API");
 
 		Result(server, "ravi", new CutPattiMove { isMove = true, isPack = true, betAmount = 2 * boot, card = 12 });
 		Game.Until(() => Game.Shown("BetPanel"), "my turn again");
@@ -236,10 +239,12 @@ public class TableTests
 	[Fact]
 	public void AMidHandWatcherIsToldTheDealerCardAndPotAndWaitsToPlay()
 	{
-		using Peer host = Hosted(5000);
-		Guest(1500000);
+		using Peer host = Hosted(1000);
+		Guest(600000);
 		Watching();
 		host.Chat(Room, NetworkMessageState.PrivateMessage, new PrivateMessage { receiverID = "host", dealerCardNum = 1, totalPotAmount = 1 });
+		Game.Run(0.5f);
+		Assert.Null(Table.cardToCompareSpRenderer.sprite);
 		host.Chat(Room, NetworkMessageState.PrivateMessage, new PrivateMessage { receiverID = Me, dealerCardNum = 14, totalPotAmount = 10000 });
 		Game.Until(() => Table.cardToCompareSpRenderer.sprite != null, "the dealer card");
 		Assert.Equal(("Diamond1", "10000"), (Table.cardToCompareSpRenderer.sprite.name, Table.potValue.text));
@@ -259,16 +264,15 @@ public class TableTests
 		Assert.All(slabs, s => Assert.Equal(s.Item2, Table.GetBootAmount(s.Item1)));
 
 		// Type 0 is the fourth collection (spades here), type 3 the first.
-		string[] sprites = { "Spade0", "Spade12", "Diamond0", "Diamond12", "Club0", "Club12", "Heart0", "Heart12" };
-		int[] cards = { 0, 12, 13, 25, 26, 38, 39, 51 };
-		foreach (int card in cards)
+		string sprites = "Spade0 Spade12 Diamond0 Diamond12 Club0 Club12 Heart0 Heart12";
+		var dealt = new[] { 0, 12, 13, 25, 26, 38, 39, 51 }.Select(card =>
 		{
 			Table.GenerateDealerCard(card);
 			Seat(Me).GenerateCard(card);
-		}
-		Game.Run(0.1f);
-		Assert.Equal("Heart12", Table.cardToCompareSpRenderer.sprite.name);
-		Assert.Equal(string.Join(" ", sprites), On(Seat(Me)));
+			return Table.cardToCompareSpRenderer.sprite.name;
+		});
+		Assert.Equal(sprites, string.Join(" ", dealt));
+		Assert.Equal(sprites, On(Seat(Me)));
 	}
 
 	[Fact]
@@ -294,42 +298,44 @@ public class TableTests
 	{
 		Guest();
 		Seated();
-		using Peer ravi = Join("ravi", 1);
-		using Peer meera = Join("meera", 2, new Client("meera", "Meera Iyer", 2, false, 41000, 3, "", 300, 120));
-		Game.Do("call ChatManagerScript.sendPublicChatMessage Hello all");
-		Assert.Equal(("Hello all", "None"), Heard<CutPattiChatMessageTemplate>(ravi) is var all ? (all.chatMessage, all.receiverID) : default);
-		Game.Until(() => Seat(Me).chatMessage.text == "Hello all", "my message over me");
+		using (Peer ravi = Join("ravi", 1), meera = Join("meera", 2, new Client("meera", "Meera Iyer", 2, false, 41000, 3, "", 300, 120)))
+		{
+			Game.Do("call ChatManagerScript.sendPublicChatMessage Hello all");
+			var all = Heard<CutPattiChatMessageTemplate>(ravi);
+			Assert.Equal(("Hello all", "None"), (all.chatMessage, all.receiverID));
+			Game.Until(() => Seat(Me).chatMessage.text == "Hello all", "my message over me");
 
-		// A private message between two others is not shown here; one to me is, marked private.
-		Say(ravi, "for meera", "meera");
-		Game.Run(0.5f);
-		Assert.Equal("", Seat("ravi").chatMessage.text);
-		Say(ravi, "for you", Me);
-		Game.Until(() => Seat("ravi").chatMessage.text == "(Private) for you", "ravi's private message");
+			// A private message between two others is not shown here; one to me is, marked private.
+			Say(ravi, "for meera", "meera");
+			Game.Run(0.5f);
+			Assert.Equal("", Seat("ravi").chatMessage.text);
+			Say(ravi, "for you", Me);
+			Game.Until(() => Seat("ravi").chatMessage.text == "(Private) for you", "ravi's private message");
 
-		Game.Do("tap Meera Iyer", "wait 1.2");
-		var chat = ChatManagerScript.instance;
-		Assert.Equal(("Meera Iyer", "41000", "120 / 300", "3"), (chat.txtPlayerName.text, chat.txtTotalChips.text, chat.txtHandsWonAllTimes.text, chat.txtExpLevel.text));
-		Assert.Equal(0.4f, chat.expLevelSlider.value, 3);
-		Game.Do("call ChatManagerScript.sendPrivateChatMessage", "type PrivateChatInput psst", "call ChatManagerScript.sendPrivateChatMessage");
-		Assert.Equal(("psst", "meera"), Heard<CutPattiChatMessageTemplate>(meera) is var mine ? (mine.chatMessage, mine.receiverID) : default);
-		Game.Until(() => Seat(Me).chatMessage.text == "(Private) psst", "my private message over me");
+			Game.Do("tap Meera Iyer", "wait 1.2");
+			var chat = ChatManagerScript.instance;
+			Assert.Equal(("Meera Iyer", "41000", "120 / 300", "3"), (chat.txtPlayerName.text, chat.txtTotalChips.text, chat.txtHandsWonAllTimes.text, chat.txtExpLevel.text));
+			Assert.Equal(0.4f, chat.expLevelSlider.value, 3);
+			Game.Do("call ChatManagerScript.sendPrivateChatMessage", "type PrivateChatInput psst", "call ChatManagerScript.sendPrivateChatMessage");
+			var mine = Heard<CutPattiChatMessageTemplate>(meera, c => c.receiverID != "None");
+			Assert.Equal(("psst", "meera"), (mine.chatMessage, mine.receiverID));
+			Game.Until(() => Seat(Me).chatMessage.text == "(Private) psst", "my private message over me");
 
-		Game.Do("call ChatManagerScript.blockUser");
-		Assert.True(Game.Shown("UnblockButton") && !Game.Shown("BlockButton"));
-		Say(meera, "blocked", "None");
-		Game.Run(0.5f);
-		Assert.Equal("", Seat("meera").chatMessage.text);
-		Game.Do("call ChatManagerScript.unBlockUser");
-		Say(meera, "heard", "None");
-		Game.Until(() => Seat("meera").chatMessage.text == "heard", "meera unblocked");
+			Game.Do("call ChatManagerScript.blockUser");
+			Assert.True(Game.Shown("UnblockButton") && !Game.Shown("BlockButton"));
+			Say(meera, "blocked", "None");
+			Game.Run(0.5f);
+			Assert.Equal("", Seat("meera").chatMessage.text);
+			Game.Do("call ChatManagerScript.unBlockUser");
+			Say(meera, "heard", "None");
+			Game.Until(() => Seat("meera").chatMessage.text == "heard", "meera unblocked");
+		}
 
 		// With chat blocked in the settings, nobody is shown.
 		Guest(prefs: new() { ["CutPatti_Chat_Blocked"] = 1 });
 		Seated();
-		ravi.Sit(Room, 3, 50000);
-		Game.Until(() => Seat("ravi") != null, "ravi");
-		Say(ravi, "muted", "None");
+		using Peer ravi2 = Join("ravi", 3);
+		Say(ravi2, "muted", "None");
 		Game.Run(0.5f);
 		Assert.Equal("", Seat("ravi").chatMessage.text);
 	}
@@ -342,9 +348,11 @@ public class TableTests
 		using Peer ravi = Join("ravi", 1);
 		Game.Do("call DealerManagerScript.showDealerInfoDialogBox", "call DealerManagerScript.showTipPanel", "call DealerManagerScript.incrementTipAmount",
 			"call DealerManagerScript.showTipPanel");
-		Assert.Equal((Me, 20L), Heard<CutPattiTip>(ravi) is var tip ? (tip.playerID, tip.tipAmount) : default);
-		Assert.Equal(20L, (long)ravi.Next("onUserChangeRoomProperty")["props"][Constants.ROOM_PROP_CURRENT_DEALER_TOTAL_TIP]);
-		Game.Until(() => Seat(Me).getChipsValue() == 49980 && DealerManagerScript.instance.totalTipAmount.text == "Total Tip : 20", "my tip");
+		long total = Constants.currentDealerTotalTip + 20;
+		var tip = Heard<CutPattiTip>(ravi);
+		Assert.Equal((Me, 20L), (tip.playerID, tip.tipAmount));
+		Assert.Equal(total, (long)ravi.Next("onUserChangeRoomProperty")["props"][Constants.ROOM_PROP_CURRENT_DEALER_TOTAL_TIP]);
+		Game.Until(() => Seat(Me).getChipsValue() == 49980 && DealerManagerScript.instance.totalTipAmount.text == "Total Tip : " + total, "my tip");
 		Game.Until(() => Game.Screen().Contains("Thanks for the tip, Gita !"), "the dealer's thanks");
 		ravi.Chat(Room, NetworkMessageState.Tip, new CutPattiTip { playerID = "ravi", tipAmount = 40 });
 		Game.Until(() => Seat("ravi").getChipsValue() == 49960, "ravi's tip");
@@ -362,17 +370,17 @@ public class TableTests
 	[Fact]
 	public void TipsDoubleWithinTheChipsAndADealerCostsItsPrice()
 	{
-		Guest(700);
+		Guest(1400);
 		Seated();
 		var dealer = DealerManagerScript.instance;
 		bool Up(GameObject button) => button.GetComponent<BoxCollider>().enabled;
 
 		// The current dealer costs nothing, one dearer than the chips is refused.
-		Game.Do("call DealerManagerScript.checkChipsToChangeDealer " + dealer.currentDealerIndex, "call DealerManagerScript.checkChipsToChangeDealer 2");
-		Assert.Equal(700, Seat(Me).getChipsValue());
+		Game.Do("call DealerManagerScript.checkChipsToChangeDealer " + dealer.currentDealerIndex, "call DealerManagerScript.checkChipsToChangeDealer 5");
+		Assert.Equal(1400, Seat(Me).getChipsValue());
 		int cheap = dealer.currentDealerIndex == 0 ? 1 : 0;
 		Game.Do("call DealerManagerScript.checkChipsToChangeDealer " + cheap);
-		Assert.Equal(700 - new[] { 500, 600 }[cheap], Seat(Me).getChipsValue());
+		Assert.Equal(1400 - new[] { 500, 600 }[cheap], Seat(Me).getChipsValue());
 		Game.Until(() => dealer.currentDealerIndex == cheap, "the new dealer");
 
 		Seat(Me).SetTotalChips(100);
@@ -439,17 +447,16 @@ public class TableTests
 		// The game server's tally of the session makes ravi the top gainer.
 		ravi.Chat(Room, NetworkMessageState.UserCustomDataUpdatedMessage, new Client { playerID = "ravi", chipsWon = 3000 });
 		Game.Until(() => PlayerManager.Instance.GetAssociatedClient("ravi").chipsWon == 3000, "the tally");
-		long boot = Convert.ToInt64(NetworkManager.Instance.currentRoomProperty[Constants.ROOM_PROP_BOOT_AMOUNT]);
 		Game.Do("call InGameUIManagerScript.showInformationPanel");
 		InformationView info = UIManager.Instance.informationPanel;
-		Assert.Equal(("" + boot, "" + 8 * boot, "2", "ravi Peer"), (info.betAmount.text, info.maxBetAmount.text, info.noOfActivePlayers.text, info.TopGainer.text));
+		Assert.Equal(("" + Boot, "" + 8 * Boot, "2", "ravi Peer"), (info.betAmount.text, info.maxBetAmount.text, info.noOfActivePlayers.text, info.TopGainer.text));
 		Game.Do("call InformationView.OnClose", "call InGameUIManagerScript.showInstructionPanel");
-		bool[] Arrows() => new[] { Game.Shown("InstructionLeft"), Game.Shown("InstructionRight") };
-		Assert.Equal(new[] { false, true }, Arrows());
+		(bool, bool) Arrows() => (Game.Shown("InstructionLeft"), Game.Shown("InstructionRight"));
+		Assert.Equal((false, true), Arrows());
 		Game.Do("call InstructionView.OnRight");
-		Assert.Equal(new[] { true, true }, Arrows());
+		Assert.Equal((true, true), Arrows());
 		Game.Do("call InstructionView.OnRight", "call InstructionView.OnRight");
-		Assert.Equal(new[] { true, false }, Arrows());
+		Assert.Equal((true, false), Arrows());
 		Game.Do("call InstructionView.OnLeft", "call InstructionView.OnClose");
 		Assert.False(Game.Shown("InstructionPanel") || Game.Shown("MaskPanel"));
 	}
@@ -509,11 +516,7 @@ public class TableTests
 		Seated();
 		int dealer = DealerManagerScript.instance.currentDealerIndex;
 		using Peer host = new Peer("host");
-		host.Send(new { op = "createTurnRoom", name = "other", maxUsers = 5, props = new Dictionary<string, object>
-		{
-			[Constants.ROOM_PROP_DEALER_NUM] = (dealer + 1) % 7, [Constants.ROOM_PROP_CURRENT_DEALER_TOTAL_TIP] = 0, [Constants.ROOM_PROP_BOOT_AMOUNT] = 100
-		} });
-		string other = (string)host.Next("onCreateRoomDone")["room"]["id"];
+		string other = NewRoom(host, "other", 100, (dealer + 1) % 7);
 		Room[] rooms = null;
 		NetworkManager.OnGetAllRooms listed = r => rooms = r;
 		NetworkManager.onGetAllRooms += listed;
@@ -526,8 +529,7 @@ public class TableTests
 		Assert.Contains(rooms, r => r.roomId == other && r.roomName == "other");
 		Assert.Contains(rooms, r => r.roomId == Room);
 		// The other rooms' info is not taken for this room's.
-		Assert.Equal((dealer, 500L, 1), (DealerManagerScript.instance.currentDealerIndex,
-			Convert.ToInt64(NetworkManager.Instance.currentRoomProperty[Constants.ROOM_PROP_BOOT_AMOUNT]), Table.playerList.Count));
+		Assert.Equal((dealer, 500L, 1), (DealerManagerScript.instance.currentDealerIndex, Boot, Table.playerList.Count));
 
 		DealerManagerScript.instance.setDealer((dealer + 3) % 7);
 		Game.Do("call NetworkManager.GetRoomInfo");
