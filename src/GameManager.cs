@@ -91,7 +91,12 @@ public class GameManager : MonoBehaviour
 			InviteFriends.Instance.displayFriendsList();
 		}
 		
-		NetworkManager.Instance.isCheckForConnectionDone = true;
+		// With the connection already there (from the home scene) the lobby is joined now; else the
+		// connect's answer joins it, so the table is looked for once.
+		if(NetworkManager.Instance.isConnected)
+		{
+			NetworkManager.Instance.isCheckForConnectionDone = true;
+		}
 	}
 	
 	void OnEnable()

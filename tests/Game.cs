@@ -51,6 +51,8 @@ public static class Game
 		Engine.OnApplicationQuit();
 		Engine.Frame(0.01f);
 		Engine.Reset();
+		// Answers to the last run's connection, which a new process would never see.
+		com.shephertz.app42.gaming.multiplayer.client.WarpClient.GetInstance().Update();
 		FB.Logout();
 		foreach (var (field, value) in statics) field.SetValue(null, value);
 		output = new StringWriter();
@@ -130,7 +132,7 @@ public sealed class Peer : IDisposable
 		tcp.Connect("127.0.0.1", Game.Warp.Port);
 		writer = new StreamWriter(tcp.GetStream(), new UTF8Encoding(false)) { AutoFlush = true, NewLine = "\n" };
 		var reader = new StreamReader(tcp.GetStream());
-		new Thread(() => { try { for (string l; (l = reader.ReadLine()) != null;) inbox.Add(JObject.Parse(l)); } catch (IOException) { } }) { IsBackground = true }.Start();
+		new Thread(() => { try { for (string l; (l = reader.ReadLine()) != null;) inbox.Add(JObject.Parse(l)); } catch (IOException) { } catch (ObjectDisposedException) { } }) { IsBackground = true }.Start();
 		Send(new { op = "connect", user = name });
 		Next("onConnectDone");
 	}

@@ -312,7 +312,8 @@ public class TableTests
 			Say(ravi, "for you", Me);
 			Game.Until(() => Seat("ravi").chatMessage.text == "(Private) for you", "ravi's private message");
 
-			Game.Do("tap Meera Iyer", "wait 1.2");
+			Game.Do("tap Meera Iyer");
+			Game.Run(1.2f);
 			var chat = ChatManagerScript.instance;
 			Assert.Equal(("Meera Iyer", "41000", "120 / 300", "3"), (chat.txtPlayerName.text, chat.txtTotalChips.text, chat.txtHandsWonAllTimes.text, chat.txtExpLevel.text));
 			Assert.Equal(0.4f, chat.expLevelSlider.value, 3);
@@ -420,20 +421,23 @@ public class TableTests
 		Guest();
 		Seated();
 		using Peer ravi = Join("ravi", 1);
-		Game.Do("call InGameUIManagerScript.showPausePanel", "call PausePanelView.OnCloseButtonClicked", "wait 0.5");
+		Game.Do("call InGameUIManagerScript.showPausePanel", "call PausePanelView.OnCloseButtonClicked");
+		Game.Run(0.5f);
 		Assert.False(Game.Shown("PausePanel") || Game.Shown("MaskPanel"));
 
 		Seat(Me).SetTotalChips(49990);
-		Game.Do("call InGameUIManagerScript.showPausePanel", "call PausePanelView.OnStandUpButtonClicked", "wait 0.5");
+		Game.Do("call InGameUIManagerScript.showPausePanel", "call PausePanelView.OnStandUpButtonClicked");
+		Game.Run(0.5f);
 		Assert.Equal("You Lost\n10 Chips\nIn Your Last Session", UIManager.Instance.panelChipsWon.messageToShow.text);
 		ravi.Next("onUserLeftRoom", m => (string)m["user"] == Me);
 		Assert.True(Game.Shown("ChipsWonPanel") && Game.Shown("ChairsPanel"));
-		Game.Do("wait 5.5");
+		Game.Run(5.5f);
 		Assert.Equal(3, Application.loadedLevel);
 
 		Game.Do("tap Chair1");
 		Seated();
-		Game.Do("call InGameUIManagerScript.showPausePanel", "call PausePanelView.OnLeaveRoomButtonClicked", "wait 0.5");
+		Game.Do("call InGameUIManagerScript.showPausePanel", "call PausePanelView.OnLeaveRoomButtonClicked");
+		Game.Run(0.5f);
 		Assert.Equal("You Won\n0 Chips\nIn Your Last Session", UIManager.Instance.panelChipsWon.messageToShow.text);
 		Game.Level(0);
 	}
