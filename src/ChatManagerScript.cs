@@ -175,7 +175,7 @@ public class ChatManagerScript : MonoBehaviour {
 	public void addPDMTOListIfRequire() {
 		int numberOFPreValue = DataManagerScript.getNumberOfMessageInPublicMessage();
 		// A list kept by an earlier run replaces the scene's messages, so removals are kept too.
-		if (PlayerPrefs.HasKey("NumberOfMessageInPublicMessage")) {
+		if (DataManagerScript.hasNumberOfMessageInPublicMessage()) {
 			foreach (Transform row in scrollViewParent.transform) Destroy(row.gameObject);
 			pdmList.Clear();
 		}

@@ -80,6 +80,11 @@ public class DataManagerScript : MonoBehaviour
 		return PlayerPrefs.GetInt("NumberOfMessageInPublicMessage", 9);
 	}
 	
+	public static bool hasNumberOfMessageInPublicMessage()
+	{
+		return PlayerPrefs.HasKey("NumberOfMessageInPublicMessage");
+	}
+	
 	public static void setNumberOfMessageInPublicMessage(int value)
 	{
 		PlayerPrefs.SetInt("NumberOfMessageInPublicMessage", value);
