@@ -156,7 +156,7 @@ public static class Program
 		foreach (GameObject o in InOrder().Where(Visible))
 		{
 			Sprite sprite = o.GetComponent<SpriteRenderer>()?.sprite;
-			string text = o.GetComponent<TextMesh>()?.text ?? o.GetComponent<UILabel>()?.text ?? (sprite != null ? "[" + sprite.name + "]" : null);
+			string text = o.GetComponent<TextMesh>()?.text ?? o.GetComponent<UILabel>()?.text ?? o.GetComponent<UIInput>()?.value ?? (sprite != null ? "[" + sprite.name + "]" : null);
 			if (!string.IsNullOrEmpty(text)) Console.WriteLine((o.transform.parent != null ? o.transform.parent.name + "/" : "") + o.name + ": " + text.Replace("\n", " | "));
 		}
 		Console.WriteLine("panels: " + string.Join(", ", InOrder().Where(o => Visible(o) && o.name.Contains("Panel")).Select(o => o.name)));

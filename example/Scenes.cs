@@ -88,7 +88,7 @@ public static partial class Scenes
 	{
 		GameObject prefab = Engine.NewPrefab("ApiData");
 		prefab.AddComponent<ApiData>();
-		prefab.AddComponent<WebServiceManager>();
+		prefab.AddComponent<WebServiceManager>().url = "http://game-server.example/Unity/CutPatti/";
 		return prefab;
 	}
 
@@ -256,11 +256,12 @@ public static partial class Scenes
 	}
 
 	/// <summary>An NGUI button that calls a method of the scripts on its target.</summary>
-	static void Message(string name, GameObject parent, GameObject target, string method)
+	static GameObject Message(string name, GameObject parent, GameObject target, string method)
 	{
 		UIButtonMessage button = New<UIButtonMessage>(name, parent);
 		button.target = target;
 		button.functionName = method;
+		return button.gameObject;
 	}
 
 	static InviteFriends Friends(GameObject panelParent)
@@ -319,7 +320,7 @@ public static partial class Scenes
 		ReferalCodeView referal = New<ReferalCodeView>("ReferalCodePanel", null, false);
 		referal.referalCode = Input("ReferalCodeInput", referal.gameObject);
 		referal.errorMessage = Label("ReferalCodeError", referal.gameObject);
-		referal.submitButton = Obj("ReferalCodeSubmitButton", referal.gameObject);
+		referal.submitButton = Message("ReferalCodeSubmitButton", referal.gameObject, referal.gameObject, "OnSubmit");
 		referal.loaderObject = Obj("ReferalCodeLoading", referal.gameObject, false);
 		home.enterReferalCodePanel = referal;
 		home.dailyBonusPanel = DailyBonus();
@@ -507,6 +508,7 @@ public static partial class Scenes
 		ChatManagerScript chat = New<ChatManagerScript>("ChatManager");
 		inGame.publicChatPanel = Obj("PublicChatPanel", ui, false);
 		chat.labelInput = Input("PublicChatInput", inGame.publicChatPanel);
+		New<PublicChatSendButton>("PublicChatSendButton", inGame.publicChatPanel).input = chat.labelInput;
 		chat.newPDMLabelToAdd = Input("NewMessageInput", inGame.publicChatPanel);
 		chat.scrollViewParent = Obj("PredefinedMessages", inGame.publicChatPanel);
 		chat.scrollViewParent.AddComponent<UIGrid>();
@@ -587,4 +589,14 @@ public static partial class Scenes
 	}
 
 	#endregion
+}
+
+/// <summary>
+/// The public chat's send button: its On Click hands the input's text to the chat, as the NGUI
+/// button's click does with its parameter bound to the input's value.
+/// </summary>
+public class PublicChatSendButton : MonoBehaviour
+{
+	public UIInput input;
+	void OnClick() { Object.FindObjectOfType<ChatManagerScript>().sendPublicChatMessage(input.value); }
 }

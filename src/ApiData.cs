@@ -274,6 +274,8 @@ public class ApiData : MonoBehaviour {
 			FBSceneInfoManager.getInstance().enterReferalCodePanel.gameObject.SetActive(false);
 		}else if(response == Constants. RESPONSE_ERROR_KEY){
 			FBSceneInfoManager.getInstance().enterReferalCodePanel.errorMessage.text = message;
+			FBSceneInfoManager.getInstance().enterReferalCodePanel.submitButton.SetActive(true);
+			FBSceneInfoManager.getInstance().enterReferalCodePanel.loaderObject.SetActive(false);
 		}
 	}
 	#endregion

@@ -20,10 +20,10 @@ public class FbLoginView : MonoBehaviour
     private static extern void sampleTextMethod(string message);
 
 	/// <summary>
-	/// Static, so it outlives scene reloads: connecting happens once per app run, not each time
-	/// this lobby loads.
+	/// Static, so it outlives scene reloads: connecting happens once per login, not each time
+	/// this lobby loads; a logout sets it again.
 	/// </summary>
-	private static bool isFirstTime = true;
+	public static bool isFirstTime = true;
     void Start()
     {
         if (FB.IsLoggedIn && isFirstTime) {

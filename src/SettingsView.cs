@@ -40,6 +40,7 @@ public class SettingsView : MonoBehaviour {
 				Destroy(FacebookLoginScript.Instance.gameObject);
 				ModeselectScript.isLogOutByPlayer = true;
 				GameManager.isLoginNotificationSent = false;
+				FbLoginView.isFirstTime = true;
 				Application.LoadLevel (0);
 		}
 		public void OnSoundToggleButtonClicked(){

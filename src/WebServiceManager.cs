@@ -6,8 +6,6 @@ public class WebServiceManager : Singleton<WebServiceManager>
 {
 	#region FIELDS
 
-	private Action<WWW> thisCallback;
-
 	public string url = string.Empty;
 
 	#endregion
@@ -16,17 +14,15 @@ public class WebServiceManager : Singleton<WebServiceManager>
 
 	public void CallService (string api, Action<WWW> callback)
 	{
-		thisCallback = callback;
-		StartCoroutine (ProcessServiceCall (api, null));
+		StartCoroutine (ProcessServiceCall (api, null, callback));
 	}
 
 	public void CallService (string api, WWWForm wwwForm, Action<WWW> callback)
 	{
-		thisCallback = callback;
-		StartCoroutine (ProcessServiceCall (api, wwwForm));
+		StartCoroutine (ProcessServiceCall (api, wwwForm, callback));
 	}
 
-	IEnumerator ProcessServiceCall (string api, WWWForm wwwForm)
+	IEnumerator ProcessServiceCall (string api, WWWForm wwwForm, Action<WWW> callback)
 	{
 		WWW request;
 
@@ -37,13 +33,8 @@ public class WebServiceManager : Singleton<WebServiceManager>
 
 		yield return request;
 
-		// A second CallService before this finishes overwrites the callback, so the earlier
-		// request's response goes to the later callback.
-		if (thisCallback != null) {
-			thisCallback (request);
-			// Cleared so a later call without a new callback is not answered by this one.
-			thisCallback = null;
-		}
+		if (callback != null)
+			callback (request);
 	}
 
 	#endregion

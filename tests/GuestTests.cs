@@ -85,22 +85,21 @@ public class GuestTests
 	}
 
 	[Fact]
-	public void WebServiceManagerHandsTheAnswerOfAGetOrAFormPostToTheCallback()
+	public void WebServiceManagerHandsEachOfTwoCallsInOneFrameItsOwnAnswer()
 	{
 		Game.Start();
 		WebServiceManager service = Singleton<WebServiceManager>.Instance;
 		Assert.Equal("API_DATA", service.name);
-		service.url = "http://game-server.example/Unity/CutPatti/";
-		WWW answer = null;
-		service.CallService("user/CurrentTime", www => answer = www);
-		Game.Until(() => answer != null, "the GET's answer");
-		Assert.Contains(DateTime.Now.ToString("yyyy-MM-dd"), answer.text);
-
-		answer = null;
+		WWW time = null, feedback = null;
 		WWWForm form = new WWWForm();
-		form.AddField("FacebookID", "no-such-player");
-		service.CallService("user/get_chips", form, www => answer = www);
-		Game.Until(() => answer != null, "the POST's answer");
-		Assert.Contains("No player with FacebookID no-such-player", answer.text);
+		form.AddField("FacebookID", "1002");
+		form.AddField("Name", "Ravi");
+		form.AddField("Feedback", "Two calls at once");
+		service.CallService("user/CurrentTime", www => time = www);
+		service.CallService("feedback/add", form, www => feedback = www);
+		Game.Until(() => time != null && feedback != null, "both answers");
+		Assert.Contains(DateTime.Now.ToString("yyyy-MM-dd"), time.text);
+		Assert.Contains("Feedback Added!", feedback.text);
+		Assert.Contains("Two calls at once", File.ReadAllText(Path.Combine(Game.Folder, "server.json")));
 	}
 }

@@ -89,7 +89,8 @@ public class HomeTests
 		Game.Until(() => Game.Live<ReferalCodeView>().errorMessage.text == "Invalid referral code", "the API's error");
 		Assert.True(Game.Shown("ReferalCodePanel"));
 
-		Game.Do("type ReferalCodeInput CODE1003", "call ReferalCodeView.OnSubmit");
+		Assert.False(Game.Shown("ReferalCodeLoading"));
+		Game.Do("type ReferalCodeInput CODE1003", "tap ReferalCodeSubmitButton");
 		Game.Until(() => !Game.Shown("ReferalCodePanel"), "the panel to close");
 		Assert.Equal(new[] { "1004" }, Game.Player("1003")["References"].Values<string>());
 		Players(p => p["1003"]["References"] = new JArray());
@@ -128,6 +129,14 @@ public class HomeTests
 		Game.Do("call SettingsView.OnLogOut");
 		Game.Until(() => Game.Shown("MainPanel"), "the menu");
 		Assert.False(FB.IsLoggedIn || DataManagerScript.getIsFaceBookLoggedIn());
+
+		// Logging in again in the same run goes online again.
+		Game.Do("tap FaceBookLogin");
+		Game.Level(2);
+		InLobby();
+		using var meera = new Peer("1003");
+		meera.Send(new { op = "getOnlineUsers" });
+		Assert.Contains("1002", meera.Next("onGetOnlineUsersDone")["users"].Values<string>());
 	}
 
 	[Fact]

@@ -300,10 +300,10 @@ public class TableTests
 		Seated();
 		using (Peer ravi = Join("ravi", 1), meera = Join("meera", 2, new Client("meera", "Meera Iyer", 2, false, 41000, 3, "", 300, 120)))
 		{
-			Game.Do("call ChatManagerScript.sendPublicChatMessage Hello all");
+			Game.Do("call InGameUIManagerScript.showPublicChatPanel", "tap 4", "tap PublicChatSendButton");
 			var all = Heard<CutPattiChatMessageTemplate>(ravi);
-			Assert.Equal(("Hello all", "None"), (all.chatMessage, all.receiverID));
-			Game.Until(() => Seat(Me).chatMessage.text == "Hello all", "my message over me");
+			Assert.Equal(("Thanks", "None"), (all.chatMessage, all.receiverID));
+			Game.Until(() => Seat(Me).chatMessage.text == "Thanks", "my message over me");
 
 			// A private message between two others is not shown here; one to me is, marked private.
 			Say(ravi, "for meera", "meera");
