@@ -8,43 +8,31 @@ namespace com.shephertz.app42.gaming.multiplayer.client.listener
     public interface ConnectionRequestListener
     {
         void onConnectDone(ConnectEvent eventObj);
-        void onInitUDPDone(byte result);
         void onDisconnectDone(ConnectEvent eventObj);
     }
 
     public interface LobbyRequestListener
     {
         void onJoinLobbyDone(LobbyEvent eventObj);
-        void onLeaveLobbyDone(LobbyEvent eventObj);
-        void onSubscribeLobbyDone(LobbyEvent eventObj);
-        void onUnSubscribeLobbyDone(LobbyEvent eventObj);
-        void onGetLiveLobbyInfoDone(LiveRoomInfoEvent eventObj);
     }
 
     public interface ZoneRequestListener
     {
-        void onDeleteRoomDone(RoomEvent eventObj);
         void onGetAllRoomsDone(AllRoomsEvent eventObj);
         void onCreateRoomDone(RoomEvent eventObj);
         void onGetOnlineUsersDone(AllUsersEvent eventObj);
         void onGetLiveUserInfoDone(LiveUserInfoEvent eventObj);
         void onSetCustomUserDataDone(LiveUserInfoEvent eventObj);
         void onGetMatchedRoomsDone(MatchedRoomsEvent eventObj);
-        void onInvokeZoneRPCDone(RPCEvent eventObj);
     }
 
     public interface RoomRequestListener
     {
         void onSubscribeRoomDone(RoomEvent eventObj);
-        void onUnSubscribeRoomDone(RoomEvent eventObj);
         void onJoinRoomDone(RoomEvent eventObj);
-        void onLockPropertiesDone(byte result);
-        void onUnlockPropertiesDone(byte result);
         void onLeaveRoomDone(RoomEvent eventObj);
         void onGetLiveRoomInfoDone(LiveRoomInfoEvent eventObj);
-        void onSetCustomRoomDataDone(LiveRoomInfoEvent eventObj);
         void onUpdatePropertyDone(LiveRoomInfoEvent eventObj);
-        void onInvokeRoomRPCDone(RPCEvent eventObj);
     }
 
     public interface ChatRequestListener
@@ -55,14 +43,11 @@ namespace com.shephertz.app42.gaming.multiplayer.client.listener
 
     public interface UpdateRequestListener
     {
-        void onSendUpdateDone(byte result);
     }
 
     /// <summary>Notifications from the server about other users and rooms.</summary>
     public interface NotifyListener
     {
-        void onRoomCreated(RoomData eventObj);
-        void onRoomDestroyed(RoomData eventObj);
         void onUserLeftRoom(RoomData eventObj, string username);
         void onUserJoinedRoom(RoomData eventObj, string username);
         void onUserLeftLobby(LobbyData eventObj, string username);
@@ -71,10 +56,6 @@ namespace com.shephertz.app42.gaming.multiplayer.client.listener
         void onPrivateChatReceived(string sender, string message);
         void onMoveCompleted(MoveEvent move);
         void onChatReceived(ChatEvent eventObj);
-        void onUpdatePeersReceived(UpdateEvent eventObj);
-        void onUserPaused(string locid, bool isLobby, string username);
-        void onUserResumed(string locid, bool isLobby, string username);
         void onGameStarted(string sender, string roomId, string nextTurn);
-        void onGameStopped(string sender, string roomId);
     }
 }

@@ -16,10 +16,6 @@ namespace com.shephertz.app42.gaming.multiplayer.client
     public static class WarpResponseResultCode
     {
         public const byte SUCCESS = 0;
-        /// <summary>No such room or user.</summary>
-        public const byte RESOURCE_NOT_FOUND = 3;
-        /// <summary>Refused: room full, not joined, missing field.</summary>
-        public const byte BAD_REQUEST = 4;
         /// <summary>No connection to the server, or it was lost.</summary>
         public const byte CONNECTION_ERROR = 5;
     }
@@ -42,7 +38,6 @@ namespace com.shephertz.app42.gaming.multiplayer.client
         private readonly List<LobbyRequestListener> lobbyListeners = new List<LobbyRequestListener>();
         private readonly List<NotifyListener> notifyListeners = new List<NotifyListener>();
         private readonly List<RoomRequestListener> roomListeners = new List<RoomRequestListener>();
-        private readonly List<UpdateRequestListener> updateListeners = new List<UpdateRequestListener>();
         private readonly List<ZoneRequestListener> zoneListeners = new List<ZoneRequestListener>();
 
         /// <summary>
@@ -69,14 +64,14 @@ namespace com.shephertz.app42.gaming.multiplayer.client
         public void AddLobbyRequestListener(LobbyRequestListener l) => Add(lobbyListeners, l);
         public void AddNotificationListener(NotifyListener l) => Add(notifyListeners, l);
         public void AddRoomRequestListener(RoomRequestListener l) => Add(roomListeners, l);
-        public void AddUpdateRequestListener(UpdateRequestListener l) => Add(updateListeners, l);
+        public void AddUpdateRequestListener(UpdateRequestListener l) { }
         public void AddZoneRequestListener(ZoneRequestListener l) => Add(zoneListeners, l);
         public void RemoveConnectionRequestListener(ConnectionRequestListener l) => connectionListeners.Remove(l);
         public void RemoveChatRequestListener(ChatRequestListener l) => chatListeners.Remove(l);
         public void RemoveLobbyRequestListener(LobbyRequestListener l) => lobbyListeners.Remove(l);
         public void RemoveNotificationListener(NotifyListener l) => notifyListeners.Remove(l);
         public void RemoveRoomRequestListener(RoomRequestListener l) => roomListeners.Remove(l);
-        public void RemoveUpdateRequestListener(UpdateRequestListener l) => updateListeners.Remove(l);
+        public void RemoveUpdateRequestListener(UpdateRequestListener l) { }
         public void RemoveZoneRequestListener(ZoneRequestListener l) => zoneListeners.Remove(l);
 
         /// <summary>Delivers what was queued before this call, in order, on the caller's thread.</summary>

@@ -10,7 +10,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Facebook
 {
-    public enum HttpMethod { GET, POST, DELETE }
+    public enum HttpMethod { GET }
 }
 
 public delegate void InitDelegate();

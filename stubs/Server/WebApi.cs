@@ -1,5 +1,6 @@
-// Stand-in for the game's web API (the "Unity/CutPatti" PHP service): keeps players and feedback in
-// a JSON file and answers the form POSTs made by ApiData and LeaderboardObj. It holds no game rules.
+// Stand-in for the game's web API (at Constants' URLs, http://game-server.example/Unity/CutPatti/):
+// keeps players and feedback in a JSON file and answers the form POSTs made by ApiData and
+// LeaderboardObj. It holds no game rules.
 using System.Globalization;
 using System.Net;
 using System.Net.Sockets;

@@ -19,7 +19,6 @@ namespace UnityEngine
 			public object wait;
 			public float resumeTime;
 			public int lastFrame;
-			public Coroutine handle = new Coroutine();
 		}
 
 		private sealed class Pending { public MonoBehaviour owner; public string method; public float time; }
@@ -41,8 +40,6 @@ namespace UnityEngine
 
 		/// <summary>Builds scene n from the game's classes; called by Application.LoadLevel.</summary>
 		public static Action<int> SceneBuilder;
-		/// <summary>Exceptions thrown by scripts, which Unity logs and goes on.</summary>
-		public static readonly List<Exception> Exceptions = new List<Exception>();
 		public static bool QuitRequested;
 
 		public static IEnumerable<GameObject> SceneObjects() { return objects.Where(o => o.InScene).ToList(); }
@@ -113,7 +110,6 @@ namespace UnityEngine
 
 		private static void Report(Exception e)
 		{
-			Exceptions.Add(e);
 			Console.WriteLine(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
 		}
 
@@ -335,7 +331,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (GameObject go in objects.Where(o => o.transform.parent == null).ToList()) DestroyNow(go);
-			objects.Clear(); routines.Clear(); invokes.Clear(); doomed.Clear(); Exceptions.Clear();
+			objects.Clear(); routines.Clear(); invokes.Clear(); doomed.Clear();
 			keysDown.Clear(); nextKeys.Clear(); nextMouseTarget = null; nextMouseDown = nextMouseUp = mouseDown = mouseUp = false;
 			pendingLevel = -1; QuitRequested = false; Time.time = 0; Application.loadedLevel = 0;
 		}
@@ -356,16 +352,13 @@ namespace UnityEngine
 			r.stack.Push(routine);
 			routines.Add(r);
 			Step(r);
-			return r.handle;
+			return new Coroutine();
 		}
 
 		internal static void StopCoroutines(MonoBehaviour owner, string methodName)
 		{
 			foreach (Routine r in routines.Where(r => r.owner == owner && (methodName == null || r.methodName == methodName)).ToList())
-			{
-				r.handle.done = true;
 				routines.Remove(r);
-			}
 		}
 
 		private static void Step(Routine r)
@@ -388,7 +381,6 @@ namespace UnityEngine
 				if (current is WaitForSeconds w) r.resumeTime = Time.time + w.seconds;
 				return;
 			}
-			r.handle.done = true;
 			routines.Remove(r);
 		}
 
@@ -397,7 +389,6 @@ namespace UnityEngine
 			if (r.wait is WaitForEndOfFrame) return endOfFrame;
 			if (endOfFrame || r.lastFrame == frameCount) return false;
 			if (r.wait is WaitForSeconds) return Time.time >= r.resumeTime;
-			if (r.wait is Coroutine c) return c.done;
 			return true;
 		}
 
@@ -471,7 +462,6 @@ namespace UnityEngine
 			if (pendingLevel >= 0) LoadLevel(pendingLevel);
 		}
 
-		public static void OnApplicationPause(bool pause) { SendToAll("OnApplicationPause", pause); }
 		public static void OnApplicationQuit() { SendToAll("OnApplicationQuit"); }
 
 		#endregion

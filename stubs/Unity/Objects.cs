@@ -60,7 +60,6 @@ namespace UnityEngine
 		public Transform transform { get; private set; }
 		public GameObject gameObject { get { return this; } }
 
-		public GameObject() : this("New Game Object") { }
 
 		public GameObject(string name)
 		{
@@ -87,7 +86,6 @@ namespace UnityEngine
 		public bool CompareTag(string value) { return tag == value; }
 
 		public T GetComponent<T>() { return components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault(); }
-		public Component GetComponent(Type type) { return components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c)); }
 
 		public T GetComponentInChildren<T>()
 		{
@@ -175,7 +173,7 @@ namespace UnityEngine
 		public bool enabled { get { return isEnabled; } set { if (isEnabled == value) return; isEnabled = value; Engine.Refresh(gameObject); } }
 	}
 
-	public sealed class Coroutine { internal bool done; }
+	public sealed class Coroutine { }
 
 	public class MonoBehaviour : Behaviour
 	{
