@@ -150,7 +150,7 @@ public static class Program
 		return new[] { o }.Concat(Enumerable.Range(0, o.transform.childCount).SelectMany(i => Tree(o.transform.GetChild(i).gameObject)));
 	}
 
-	/// <summary>Every text and picture on the screen, then the open panels.</summary>
+	/// <summary>Every text, text input and picture on the screen, then the open panels.</summary>
 	public static void Show()
 	{
 		foreach (GameObject o in InOrder().Where(Visible))

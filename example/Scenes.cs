@@ -598,5 +598,5 @@ public static partial class Scenes
 public class PublicChatSendButton : MonoBehaviour
 {
 	public UIInput input;
-	void OnClick() { Object.FindObjectOfType<ChatManagerScript>().sendPublicChatMessage(input.value); }
+	void OnClick() { ChatManagerScript.instance.sendPublicChatMessage(input.value); }
 }

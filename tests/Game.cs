@@ -21,6 +21,8 @@ public static class Game
 	public static readonly WebApi Web;
 	public static readonly WarpServer Warp;
 	public static readonly string Folder = Path.Combine(Path.GetTempPath(), "cardgame-tests-" + Environment.ProcessId);
+	/// <summary>The web API's data file.</summary>
+	public static readonly string ServerData = Path.Combine(Folder, "server.json");
 	static readonly List<(FieldInfo field, object value)> statics = new List<(FieldInfo, object)>();
 	static StringWriter output = new StringWriter();
 	static readonly TextWriter console = Console.Out;
@@ -29,7 +31,7 @@ public static class Game
 	static Game()
 	{
 		Directory.CreateDirectory(Folder);
-		Web = WebApi.Start(0, Path.Combine(Folder, "server.json"));
+		Web = WebApi.Start(0, ServerData);
 		Warp = WarpServer.Start(0);
 		Environment.SetEnvironmentVariable("GAME_API", "http://127.0.0.1:" + Web.Port);
 		Environment.SetEnvironmentVariable("WARP_SERVER", "127.0.0.1:" + Warp.Port);
@@ -115,7 +117,11 @@ public static class Game
 	public static bool Shown(string name) => Engine.SceneObjects().Any(o => o.name == name && o.activeInHierarchy);
 
 	public static JObject Player(string facebookId) =>
-		(JObject)JObject.Parse(File.ReadAllText(Path.Combine(Folder, "server.json")))["Players"][facebookId];
+		(JObject)JObject.Parse(File.ReadAllText(ServerData))["Players"][facebookId];
+
+	/// <summary>The stored settings the last run left, to start the next run with.</summary>
+	public static Dictionary<string, object> KeptPrefs() =>
+		JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(Environment.GetEnvironmentVariable("PREFS_FILE")));
 }
 
 /// <summary>Another app, or the game's own server played by hand, on the multiplayer server.</summary>

@@ -100,6 +100,6 @@ public class GuestTests
 		Game.Until(() => time != null && feedback != null, "both answers");
 		Assert.Contains(DateTime.Now.ToString("yyyy-MM-dd"), time.text);
 		Assert.Contains("Feedback Added!", feedback.text);
-		Assert.Contains("Two calls at once", File.ReadAllText(Path.Combine(Game.Folder, "server.json")));
+		Assert.Contains("Two calls at once", File.ReadAllText(Game.ServerData));
 	}
 }

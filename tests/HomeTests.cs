@@ -14,7 +14,7 @@ public class HomeTests
 
 	static void Players(Action<JObject> edit)
 	{
-		string file = Path.Combine(Game.Folder, "server.json");
+		string file = Game.ServerData;
 		JObject all = File.Exists(file) ? JObject.Parse(File.ReadAllText(file)) : new JObject { ["Players"] = new JObject(), ["Feedback"] = new JArray() };
 		edit((JObject)all["Players"]);
 		File.WriteAllText(file, all.ToString());
@@ -117,7 +117,7 @@ public class HomeTests
 		Home("1002");
 		Game.Do("call FbLoginView.OnSettings", "set SoundToggle true", "set MusicToggle false", "set BlockChatToggle true",
 			"set VibrateToggle true", "set VolumeSlider 0.4", "call SettingsView.OnClose");
-		var kept = JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(Environment.GetEnvironmentVariable("PREFS_FILE")));
+		var kept = Game.KeptPrefs();
 
 		Home("1002", kept);
 		Assert.True(Consts.isSoundEnabled && !Consts.ismusicEnabled && Consts.isChatBlocked && Consts.isVibrateEnabled);

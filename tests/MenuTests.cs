@@ -100,7 +100,7 @@ public class MenuTests
 
 		Game.Do("type FeedbackText More dealers please", "call FeedbackPanelView.OnSubmit");
 		Game.Until(() => Game.Shown("FeedbackThanks"), "the thank-you message");
-		Assert.Contains("More dealers please", File.ReadAllText(Path.Combine(Game.Folder, "server.json")));
+		Assert.Contains("More dealers please", File.ReadAllText(Game.ServerData));
 		Assert.False(Engine.QuitRequested);
 		Game.Run(2.1f);
 		Assert.True(Engine.QuitRequested);

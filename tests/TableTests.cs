@@ -287,7 +287,7 @@ public class TableTests
 		string kept = "0:Hello,1:Good luck,2:Well played,3:Thanks,4:Hurry up,5:Bye,6:Great dealer,7:One more game,8:See you,9:Nice move";
 		Assert.Equal(kept, Rows());
 
-		Guest(prefs: JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(Environment.GetEnvironmentVariable("PREFS_FILE"))));
+		Guest(prefs: Game.KeptPrefs());
 		Game.Until(() => Table != null && ChatManagerScript.instance != null, "the table");
 		Game.Run(0.1f);
 		Assert.Equal(kept, Rows());
