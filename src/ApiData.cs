@@ -63,6 +63,7 @@ public class ApiData : MonoBehaviour {
 	/// <param name="www">Www.</param>
 	private void LoginResponseReceived(WWW www){
 		IDictionary result = Json.Deserialize(www.text) as IDictionary;
+		if(result == null){ Debug.Log ("Error Occured  : "+www.error); return; }
 		IList resultlist = result["data"] as IList;
 		string response = result[Constants.JSON_RESPONSE_KEY].ToString();
 		string message = result[Constants.JSON_MESSAGE_KEY].ToString();
@@ -154,7 +155,7 @@ public class ApiData : MonoBehaviour {
 	/// </summary>
 	/// <returns>The chips request sent.</returns>
 	/// <param name="totalChips">Total chips.</param>
-	private IEnumerator UpdateChipsRequestSent(float totalChips){
+	private IEnumerator UpdateChipsRequestSent(long totalChips){
 
 		WWWForm form = new WWWForm ();
 		form.AddField (Constants.FIELD_API_KEY,Constants.API_KEY);
@@ -173,6 +174,7 @@ public class ApiData : MonoBehaviour {
 	/// <param name="www">Www.</param>
 	private void UpdateChipsResponseReceived(WWW www){
 		IDictionary result = Json.Deserialize(www.text) as IDictionary;
+		if(result == null){ Debug.Log ("Error Occured  : "+www.error); return; }
 		IList resultlist = result["data"] as IList;
 		string response = result[Constants.JSON_RESPONSE_KEY].ToString();
 		string message = result[Constants.JSON_MESSAGE_KEY].ToString();
@@ -219,6 +221,7 @@ public class ApiData : MonoBehaviour {
 	/// <param name="www">Www.</param>
 	private void GetChipsResponseReceived(WWW www){
 		IDictionary result = Json.Deserialize(www.text) as IDictionary;
+		if(result == null){ Debug.Log ("Error Occured  : "+www.error); return; }
 		IList resultlist = result["data"] as IList;
 		string response = result[Constants.JSON_RESPONSE_KEY].ToString();
 		string message = result[Constants.JSON_MESSAGE_KEY].ToString();
@@ -267,6 +270,7 @@ public class ApiData : MonoBehaviour {
 	/// <param name="www">Www.</param>
 	private void OnLoginWithReferCodeResponseReceived(WWW www){
 		IDictionary result = Json.Deserialize(www.text) as IDictionary;
+		if(result == null){ Debug.Log ("Error Occured  : "+www.error); return; }
 		string response = result[Constants.JSON_RESPONSE_KEY].ToString();
 		string message = result[Constants.JSON_MESSAGE_KEY].ToString();
 
@@ -372,6 +376,8 @@ public class ApiData : MonoBehaviour {
 			OnGetCurrentDateResponseReceived (www);
 		}else{
 			Debug.Log ("Error Occured  : "+www.error);
+			// Off, so Back can leave the scene.
+			MainMenuScript.instance.loadingPanel.SetActive(false);
 		}
 	}
 
@@ -381,6 +387,11 @@ public class ApiData : MonoBehaviour {
 	/// <param name="www">Www.</param>
 	private void OnGetCurrentDateResponseReceived(WWW www){
 		IDictionary result = Json.Deserialize(www.text) as IDictionary;
+		if(result == null){
+			Debug.Log ("Error Occured  : "+www.error);
+			MainMenuScript.instance.loadingPanel.SetActive(false);
+			return;
+		}
 		IList resultlist = result["data"] as IList;
 		string response = result[Constants.JSON_RESPONSE_KEY].ToString();
 		
@@ -390,7 +401,8 @@ public class ApiData : MonoBehaviour {
 			string dateString = dataDictionary[Constants.FIELD_CURRENT_TIME].ToString();
 			string[] timeAndDateArray = dateString.Split();
 			string[] dateArray = timeAndDateArray[0].Split(new char[]{'-'});
-			int day = int.Parse(dateArray[2]);
+			// The whole date as yyyyMMdd, so the same day of a later month is a new day.
+			int day = int.Parse(dateArray[0] + dateArray[1] + dateArray[2]);
 
 			//start the game
 			MainMenuScript.instance.loadingPanel.SetActive(false);
@@ -437,6 +449,7 @@ public class ApiData : MonoBehaviour {
 
 	private void OnFeedbackResponseReceived  (WWW www ){
 		IDictionary result = Json.Deserialize(www.text) as IDictionary;
+		if(result == null){ Debug.Log ("Error Occured  : "+www.error); return; }
 		string response = result[Constants.JSON_RESPONSE_KEY].ToString();
 
 		if(response == Constants.RESPONSE_FEEDBACK_SUCCESS_KEY){

@@ -60,6 +60,8 @@ public class DealerManagerScript : MonoBehaviour {
 			// 10 is the smallest tip, so the tip button is disabled below it.
 			if (GameManager.Instance.localPlayerRef.GetComponent<PlayerScript>().getChipsValue () < 10) {
 				disableButton (tipButton);
+			} else {
+				enableButton (tipButton);
 			}
 		}
 	}
@@ -84,7 +86,12 @@ public class DealerManagerScript : MonoBehaviour {
 			if (GameManager.Instance.localPlayerRef.GetComponent<PlayerScript>().getChipsValue () >= 10) {
 				tipAmount = 10;
 				TipAmountLbl.GetComponent<UILabel>().text = string.Empty + tipAmount;
-				enableButton(increaseButton);
+				// Increase only while the next tip, 20, is within the chips.
+				if (GameManager.Instance.localPlayerRef.GetComponent<PlayerScript>().getChipsValue () >= tipAmount*2) {
+					enableButton(increaseButton);
+				} else {
+					disableButton(increaseButton);
+				}
 			} else {
 				disableButton (increaseButton);
 			}

@@ -31,6 +31,7 @@ public class FriendsReferencePanel : MonoBehaviour {
 
 	void OnDisable(){
 		referencesList.RemoveRange (0, referencesList.Count);
+		foreach (Transform row in grid.transform) Destroy(row.gameObject);
 	}
 
 	private void GetPlayers(){

@@ -503,7 +503,7 @@ public class GameManager : MonoBehaviour
 		for(int i = 0; i < playerList.Count; i++)
 		{
 			playerList[i].transform.position = (Vector3)positionList[playerList[i].positionIndex].position 
-				- new Vector3(0, 0, positionList[i].position.z);
+				- new Vector3(0, 0, positionList[playerList[i].positionIndex].position.z);
 		}
 	}
 
@@ -864,6 +864,7 @@ public class GameManager : MonoBehaviour
 			leaderboardButton.SetActive(false);
 			localPlayerRef	= null;
 			potAmount.text	= string.Empty;
+			seatDifference	= -1;
 			SetPlayerAtOriginalPosition();
 		}
 		else

@@ -58,6 +58,7 @@ public class InviteFriendInfo : MonoBehaviour {
 
     void displayReceivedName(FBResult result)
     {
+        if (result.Error != null) return;
         var dict = Json.Deserialize(result.Text) as IDictionary;
 
         string userId = dict["id"].ToString();

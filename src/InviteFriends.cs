@@ -207,7 +207,8 @@ public class InviteFriends : MonoBehaviour
     {
         if (result.Error != null)
         {
-            FB.API("/me?fields=friends.limit(100)", Facebook.HttpMethod.GET, APICallback);
+            // Asked again 5 seconds later, not at once, so a lasting failure does not flood Facebook.
+            Invoke("GetAllFriendList", 5);
             return;
         }
 

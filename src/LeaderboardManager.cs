@@ -56,6 +56,8 @@ public class LeaderboardManager : MonoBehaviour
 			// sliding out.
 			Invoke("RemoveAllObjects",panelAnimation.duration);
 		} else {
+			// A close's removal still pending would take the rows built now.
+			CancelInvoke("RemoveAllObjects");
 			// This call and the one two lines below both clear the list and build it again,
 			// starting a fresh chip request for every row each time.
 			displayFriendsList ();

@@ -79,18 +79,18 @@ public class LeaderboardObj : MonoBehaviour
 
     private void GetChipsResponseReceived(WWW www)
     {
-		// The counter goes up before parsing, so a malformed reply that throws has still been
-		// counted.
+		// Every reply is counted, a failed one too, so the list is sorted once all have answered.
 		if (FBSceneInfoManager.getInstance())
             FBSceneInfoManager.getInstance().panelLeaderBoard.leaderBoardListCounter++;
         else
             LeaderboardManager.instance.inGameLeaderBoardListCounter++;
+        // A failed or non-JSON reply gives no N and is read as an error: the row shows "0".
         var N = Json.Deserialize(www.text) as IDictionary;
 
-        var myData = N["data"] as List<object>;
-        string responseValue = N[Constants.JSON_RESPONSE_KEY].ToString();
+        var myData = N?["data"] as List<object>;
+        string responseValue = N?[Constants.JSON_RESPONSE_KEY].ToString();
 
-        string responseMessage = N[Constants.JSON_MESSAGE_KEY].ToString();
+        string responseMessage = N?[Constants.JSON_MESSAGE_KEY].ToString();
         if (responseValue == Constants.RESPONSE_SUCCESS_KEY)
         {
             // Chips are read only on a success value with an empty message; any other reply shows

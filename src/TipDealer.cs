@@ -13,10 +13,16 @@ public class TipDealer : MonoBehaviour {
     public UILabel tipAmountLbl;
 
     void OnEnable() {
-        // Each opening resets to the minimum tip, so decrease starts disabled.
+        // Each opening resets to the minimum tip, so decrease starts disabled, and increase is
+        // enabled only while the next tip is within the chips.
         tipAmount = 10;
         tipAmountLbl.text = string.Empty + tipAmount;
         DisableButton(decreaseButton);
+        if (GameManager.Instance.localPlayerRef.GetComponent<PlayerScript>().getChipsValue() < tipAmount * 2) {
+            DisableButton(increaseButton);
+        } else {
+            EnableButton(increaseButton);
+        }
     }
 
     public void OnIncreseTip() {

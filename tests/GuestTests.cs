@@ -4,8 +4,8 @@ using Xunit;
 /// <summary>Scene 1: the guest's start by the web API's date, the avatar, click to play and back; the web service call.</summary>
 public class GuestTests
 {
-	static readonly int today = DateTime.Now.Day;
-	static readonly int anotherDay = today == 1 ? 2 : today - 1;
+	static readonly int today = int.Parse(DateTime.Now.ToString("yyyyMMdd"));
+	static readonly int anotherDay = int.Parse(DateTime.Now.AddDays(-1).ToString("yyyyMMdd"));
 
 	/// <summary>Plays as a guest whose prefs hold that last login day and chips (0: never played).</summary>
 	static void PlayAsGuest(int lastLoginDay, string chips = null)
@@ -65,12 +65,13 @@ public class GuestTests
 		string api = Environment.GetEnvironmentVariable("GAME_API");
 		try
 		{
-			// No answer to the date request: the loading panel stays.
+			// No answer to the date request: the loading panel goes, so Back can leave.
 			Environment.SetEnvironmentVariable("GAME_API", "http://127.0.0.1:1");
 			PlayAsGuest(0);
 			Game.Run(0.5f);
 			Assert.Equal(1, Application.loadedLevel);
-			Assert.True(Game.Shown("LoadingPanel"));
+			Assert.False(Game.Shown("LoadingPanel"));
+			MainMenuScript.instance.loadingPanel.SetActive(true);
 			Game.Do("key Escape", "wait 0.5");
 			Assert.Equal(1, Application.loadedLevel);
 		}

@@ -48,6 +48,26 @@ public class HomeTests
 		Assert.Contains("TotalChips: 50000", Game.Screen());
 		Assert.True(Game.Shown("FirstTimePanel") && Game.Shown("ReferalCodePanel"));
 		Game.Until(() => (long)Game.Player("1004")["TotalChips"] == 50000, "the chips on the web API");
+
+		// A friends request that fails is asked again 5 s later, not at once.
+		FB.Logout();
+		Game.Do("call InviteFriends.GetAllFriendList");
+		FB.Login("");
+		Game.Run(5f);
+		Assert.Equal(2, Game.Output.Split("Friend List Received").Length - 1);
+
+		// With the web API down the login gets no chips, and its empty answer is not read.
+		string api = Environment.GetEnvironmentVariable("GAME_API");
+		try
+		{
+			Environment.SetEnvironmentVariable("GAME_API", "http://127.0.0.1:1");
+			Game.Start("1004");
+			Game.Level(2);
+			Game.Run(1);
+			Assert.False(FacebookLoginScript.Instance.isApiDataRetrieved);
+			Assert.DoesNotContain("Exception", Game.Output);
+		}
+		finally { Environment.SetEnvironmentVariable("GAME_API", api); }
 	}
 
 	[Fact]
@@ -66,9 +86,21 @@ public class HomeTests
 		Assert.Contains("TotalChips: " + (300000 + bonus), screen);
 		Assert.Equal(300000 + bonus, (long)Game.Player("1001")["TotalChips"]);
 
+		// Closed and opened by a later login's references, the panel lists only those.
+		Game.Do("call FriendsReferencePanel.ClosePanel");
+		FriendsReferencePanel.referencesList = new List<object> { "1002" };
+		FBSceneInfoManager.getInstance().friendsReferencesPanel.SetActive(true);
+		Game.Run(1.1f);
+		Assert.Single(Game.Live<FriendsReferencePanel>().grid.transform.Cast<Transform>(), t => t.gameObject != null);
+
 		Home("1001");
 		Assert.False(Game.Shown("DailyBonusPanel") || Game.Shown("FriendsReferencesPanel") || Game.Shown("FirstTimePanel"));
-		Assert.Contains("TotalChips: " + (300000 + bonus), Game.Screen());
+		Assert.Contains("TotalChips: " + (400000 + bonus), Game.Screen());
+
+		// Tens of millions of chips reach the web API exactly.
+		SetPlayer("1002", 98765432, "2000-01-01");
+		Home("1002");
+		Game.Until(() => (long)Game.Player("1002")["TotalChips"] == 98765432 + 20000, "the chips with the bonus");
 
 		// A failed Facebook sign-in goes back to the menu, logged out.
 		Game.Start("9999");
@@ -108,6 +140,17 @@ public class HomeTests
 		string screen = Game.Screen();
 		int ravi = screen.IndexOf("Ravi Kapoor/RowChips: 300000"), you = screen.IndexOf("You/RowChips: 100000"), meera = screen.IndexOf("Meera Iyer/RowChips: 0");
 		Assert.True(ravi >= 0 && ravi < you && you < meera, screen);
+
+		// With the web API down every row shows 0, and the list still comes.
+		string api = Environment.GetEnvironmentVariable("GAME_API");
+		try
+		{
+			Environment.SetEnvironmentVariable("GAME_API", "http://127.0.0.1:1");
+			Game.Do("call FbLoginView.OnLeaderBoard");
+			Game.Until(() => !Game.Shown("LoadingPanel"), "every row's failed answer");
+			Assert.Contains("Ravi Kapoor/RowChips: 0", Game.Screen());
+		}
+		finally { Environment.SetEnvironmentVariable("GAME_API", api); }
 	}
 
 	[Fact]

@@ -16,7 +16,7 @@ public class TableTests
 	static void Guest(long chips = 50000, Dictionary<string, object> prefs = null)
 	{
 		prefs ??= new();
-		prefs.TryAdd("CutPatti_LastLoginDate", DateTime.Now.Day);
+		prefs.TryAdd("CutPatti_LastLoginDate", int.Parse(DateTime.Now.ToString("yyyyMMdd")));
 		prefs.TryAdd("CurrentPlayerName", "Gita Rao");
 		prefs.TryAdd("CurrentPlayer", 2);
 		prefs["Chips"] = chips.ToString();
@@ -136,6 +136,12 @@ public class TableTests
 			using Peer late = Join("late", 1);
 			Assert.Equal(Table.positionList[4].position, Seat("late").transform.position);
 			Assert.Equal(Table.positionList[3].position, Seat("host").transform.position);
+
+			// Standing up turns the seats back, and a later arrival sits in its own seat.
+			Game.Do("call InGameUIManagerScript.showPausePanel", "call PausePanelView.OnStandUpButtonClicked");
+			Game.Until(() => Table.localPlayerRef == null, "the stand-up");
+			using Peer third = Join("third", 4);
+			Assert.Equal((Table.positionList[0].position, Table.positionList[4].position), (Seat("host").transform.position, Seat("third").transform.position));
 		}
 		using (Peer host = Hosted(20))
 		{
@@ -384,6 +390,15 @@ public class TableTests
 		Assert.Equal(1400 - new[] { 500, 600 }[cheap], Seat(Me).getChipsValue());
 		Game.Until(() => dealer.currentDealerIndex == cheap, "the new dealer");
 
+		// Under 10 chips there is no tip, and with chips again there is; under 20 it cannot grow.
+		Seat(Me).SetTotalChips(5);
+		Game.Do("call DealerManagerScript.showDealerInfoDialogBox", "call DealerManagerScript.hideDealerInfoDialogBox");
+		Assert.False(Up(dealer.tipButton));
+		Seat(Me).SetTotalChips(15);
+		Game.Do("call DealerManagerScript.showDealerInfoDialogBox", "call DealerManagerScript.showTipPanel");
+		Assert.Equal(("10", true, false), (dealer.TipAmountLbl.text, Up(dealer.tipButton), Up(dealer.increaseButton)));
+		Game.Do("call DealerManagerScript.hideDealerInfoDialogBox");
+
 		Seat(Me).SetTotalChips(100);
 		Game.Do("call DealerManagerScript.showDealerInfoDialogBox", "call DealerManagerScript.showTipPanel");
 		for (int i = 0; i < 3; i++) Game.Do("call DealerManagerScript.incrementTipAmount");
@@ -397,9 +412,17 @@ public class TableTests
 		panel.gameObject.SetActive(true);
 		for (int i = 0; i < 3; i++) Game.Do("call TipDealer.OnIncreseTip");
 		Assert.Equal(("80", false, true), (panel.tipAmountLbl.text, Up(panel.increaseButton), Up(panel.decreaseButton)));
+		// Opened again, it starts at 10 with increase on while 20 is within the chips.
+		panel.gameObject.SetActive(false);
+		panel.gameObject.SetActive(true);
+		Assert.Equal(("10", true, false), (panel.tipAmountLbl.text, Up(panel.increaseButton), Up(panel.decreaseButton)));
+		for (int i = 0; i < 3; i++) Game.Do("call TipDealer.OnIncreseTip");
 		Game.Do("call TipDealer.OnDecreseTip", "call TipDealer.TipToDealer");
 		Game.Until(() => Seat(Me).getChipsValue() == 60, "the tip");
 		Assert.False(panel.gameObject.activeSelf);
+		Seat(Me).SetTotalChips(15);
+		panel.gameObject.SetActive(true);
+		Assert.False(Up(panel.increaseButton));
 	}
 
 	[Fact]
@@ -480,6 +503,9 @@ public class TableTests
 		Assert.False(board.isLeaderboardActivated || Game.Shown("MaskPanel"));
 		Game.Do("call LeaderboardManager.OnClickOnArrow");
 		Assert.True(board.isLeaderboardActivated);
+		// Opened again before the close's slide ended, the new rows stay.
+		Game.Run(1f);
+		Assert.Equal(3, board.leaderboardObjectList.Count);
 	}
 
 	[Fact]

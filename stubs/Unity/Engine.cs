@@ -403,6 +403,11 @@ namespace UnityEngine
 			invokes.Add(new Pending { owner = owner, method = method, time = Time.time + time });
 		}
 
+		internal static void CancelInvoke(MonoBehaviour owner, string method)
+		{
+			invokes.RemoveAll(p => p.owner == owner && p.method == method);
+		}
+
 		#endregion
 
 		#region Frames and input
