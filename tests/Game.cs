@@ -119,6 +119,15 @@ public static class Game
 	public static JObject Player(string facebookId) =>
 		(JObject)JObject.Parse(File.ReadAllText(ServerData))["Players"][facebookId];
 
+	/// <summary>Runs the steps with every web request going to a closed port of this machine.</summary>
+	public static void WebApiDown(Action steps)
+	{
+		string api = Environment.GetEnvironmentVariable("GAME_API");
+		Environment.SetEnvironmentVariable("GAME_API", "http://127.0.0.1:1");
+		try { steps(); }
+		finally { Environment.SetEnvironmentVariable("GAME_API", api); }
+	}
+
 	/// <summary>The stored settings the last run left, to start the next run with.</summary>
 	public static Dictionary<string, object> KeptPrefs() =>
 		JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(Environment.GetEnvironmentVariable("PREFS_FILE")));

@@ -62,11 +62,9 @@ public class GuestTests
 	[Fact]
 	public void EscapeGoesBackToTheMenuExceptWhileLoading()
 	{
-		string api = Environment.GetEnvironmentVariable("GAME_API");
-		try
+		// No answer to the date request: the loading panel goes, so Back can leave.
+		Game.WebApiDown(() =>
 		{
-			// No answer to the date request: the loading panel goes, so Back can leave.
-			Environment.SetEnvironmentVariable("GAME_API", "http://127.0.0.1:1");
 			PlayAsGuest(0);
 			Game.Run(0.5f);
 			Assert.Equal(1, Application.loadedLevel);
@@ -74,11 +72,7 @@ public class GuestTests
 			MainMenuScript.instance.loadingPanel.SetActive(true);
 			Game.Do("key Escape", "wait 0.5");
 			Assert.Equal(1, Application.loadedLevel);
-		}
-		finally
-		{
-			Environment.SetEnvironmentVariable("GAME_API", api);
-		}
+		});
 		PlayAsGuest(0);
 		Game.Until(() => Game.Shown("FirstTimePanel"), "the first-time panel");
 		Game.Do("key Escape");

@@ -57,17 +57,14 @@ public class HomeTests
 		Assert.Equal(2, Game.Output.Split("Friend List Received").Length - 1);
 
 		// With the web API down the login gets no chips, and its empty answer is not read.
-		string api = Environment.GetEnvironmentVariable("GAME_API");
-		try
+		Game.WebApiDown(() =>
 		{
-			Environment.SetEnvironmentVariable("GAME_API", "http://127.0.0.1:1");
 			Game.Start("1004");
 			Game.Level(2);
 			Game.Run(1);
 			Assert.False(FacebookLoginScript.Instance.isApiDataRetrieved);
 			Assert.DoesNotContain("Exception", Game.Output);
-		}
-		finally { Environment.SetEnvironmentVariable("GAME_API", api); }
+		});
 	}
 
 	[Fact]
@@ -142,15 +139,12 @@ public class HomeTests
 		Assert.True(ravi >= 0 && ravi < you && you < meera, screen);
 
 		// With the web API down every row shows 0, and the list still comes.
-		string api = Environment.GetEnvironmentVariable("GAME_API");
-		try
+		Game.WebApiDown(() =>
 		{
-			Environment.SetEnvironmentVariable("GAME_API", "http://127.0.0.1:1");
 			Game.Do("call FbLoginView.OnLeaderBoard");
 			Game.Until(() => !Game.Shown("LoadingPanel"), "every row's failed answer");
 			Assert.Contains("Ravi Kapoor/RowChips: 0", Game.Screen());
-		}
-		finally { Environment.SetEnvironmentVariable("GAME_API", api); }
+		});
 	}
 
 	[Fact]
