@@ -66,7 +66,7 @@ public class ButtonScript : MonoBehaviour {
 		}else if(gameObject.transform.CompareTag("PlayPrivate")) {
 			FBSceneInfoManager.getInstance().loadNextLevel ();
 		}else if(gameObject.transform.CompareTag("TryAgain")) {
-			Application.LoadLevel(0);
+			Application.LoadLevel((int)GameLevel.Splash);
 		}
 	}
 

@@ -15,14 +15,14 @@ public class ConnectionLostView : MonoBehaviour
 
 	public void OnOkButton ()
 	{
-		// Signed-in players return to scene index 2, others to scene 0.
+		// Signed-in players return to the home scene, others to the menu.
 		if (FB.IsLoggedIn)
 		{
-			Application.LoadLevel(2);
+			Application.LoadLevel((int)GameLevel.Home);
 		}
 		else
 		{
-			Application.LoadLevel(0);
+			Application.LoadLevel((int)GameLevel.Splash);
 		}
 	}
 

@@ -925,11 +925,11 @@ public class GameManager : MonoBehaviour
 	{
 		if(FB.IsLoggedIn)
 		{
-			// Facebook users return to scene 2; everyone else returns to scene 0.
-			Application.LoadLevel(2);
+			// Facebook users return to the home scene; everyone else returns to the menu.
+			Application.LoadLevel((int)GameLevel.Home);
 			return;
 		}
-		Application.LoadLevel(0);
+		Application.LoadLevel((int)GameLevel.Splash);
 	}
 	//**********************************************begin of IEnumerators
 	IEnumerator MoveBetAmountToPotAmount(GameObject statusAmount, Vector3 targetPos)

@@ -26,7 +26,7 @@ public class InvitationReceived : MonoBehaviour
     {
         if (Application.loadedLevel == 4)
         {
-            Application.LoadLevel(2); 
+            Application.LoadLevel((int)GameLevel.Home); 
         }
         else
         {

@@ -55,12 +55,12 @@ public class MainMenuManagerScript : MonoBehaviour
 
 	public void OnFacbookLogin()
 	{
-		Application.LoadLevel(2);
+		Application.LoadLevel((int)GameLevel.Home);
 	}
 
 	public void OnPlayAsGuest()
 	{
-		Application.LoadLevel(1);
+		Application.LoadLevel((int)GameLevel.Login);
 	}
 
 	private void checkForNetwork()
@@ -72,7 +72,7 @@ public class MainMenuManagerScript : MonoBehaviour
 			waitingForNetwork.SetActive (false);
 			if(DataManagerScript.getIsFaceBookLoggedIn())
 			{
-				Application.LoadLevel(2);
+				Application.LoadLevel((int)GameLevel.Home);
 			}
 			else
 			{

@@ -16,7 +16,7 @@ public class ModeselectScript : MonoBehaviour
 
 		if(DataManagerScript.getIsFaceBookLoggedIn())
 		{
-			Application.LoadLevel(2);
+			Application.LoadLevel((int)GameLevel.Home);
 		}
 	}
 
@@ -33,11 +33,11 @@ public class ModeselectScript : MonoBehaviour
 	{
 		if(this.transform.CompareTag("FaceBookLogin"))
 		{
-			Application.LoadLevel(2);
+			Application.LoadLevel((int)GameLevel.Home);
 		}
 		else if(this.transform.CompareTag("PlayAsAGuest"))
 		{
-			Application.LoadLevel(1);
+			Application.LoadLevel((int)GameLevel.Login);
 		}
 	}
 }

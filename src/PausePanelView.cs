@@ -63,11 +63,11 @@ public class PausePanelView : MonoBehaviour
 			isLeaveRoomButtonClicked = true;
 		}else
 		{
-			// Scene 2 after a social login, scene 0 otherwise.
+			// The home scene after a social login, the menu otherwise.
 			if(FB.IsLoggedIn)
-				Application.LoadLevel(2);
+				Application.LoadLevel((int)GameLevel.Home);
 			else
-				Application.LoadLevel(0);
+				Application.LoadLevel((int)GameLevel.Splash);
 		}
 	}
 
@@ -81,9 +81,9 @@ public class PausePanelView : MonoBehaviour
 		if(GameManager.Instance.localPlayerRef == null)
 		{
 			if(FB.IsLoggedIn)
-				Application.LoadLevel(2);
+				Application.LoadLevel((int)GameLevel.Home);
 			else
-				Application.LoadLevel(0);
+				Application.LoadLevel((int)GameLevel.Splash);
 			return;
 		}
 		isLeaveRoomButtonClicked = true;

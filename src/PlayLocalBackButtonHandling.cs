@@ -16,7 +16,7 @@ public class PlayLocalBackButtonHandling : MonoBehaviour {
             if (MainMenuScript.instance.loadingPanel.activeSelf)
                 return;
             SoundManager.Instance.PlayButtonClickSound();
-            Application.LoadLevel(0);
+            Application.LoadLevel((int)GameLevel.Splash);
         }
     }
 }

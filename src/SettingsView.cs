@@ -29,7 +29,7 @@ public class SettingsView : MonoBehaviour {
 				gameObject.SetActive (false);
 		}
 		/// <summary>
-		/// Statics set below survive the reload of scene 0, while the Facebook login object is
+		/// Statics set below survive the reload of the menu, while the Facebook login object is
 		/// destroyed so the reloaded scene does not keep it.
 		/// </summary>
 		public void OnLogOut(){
@@ -41,7 +41,7 @@ public class SettingsView : MonoBehaviour {
 				ModeselectScript.isLogOutByPlayer = true;
 				GameManager.isLoginNotificationSent = false;
 				FbLoginView.isFirstTime = true;
-				Application.LoadLevel (0);
+				Application.LoadLevel ((int)GameLevel.Splash);
 		}
 		public void OnSoundToggleButtonClicked(){
 			Consts.isSoundEnabled = soundToggle.value;

@@ -19,7 +19,7 @@ public class SoundManager : MonoBehaviour {
         Instance = this;
         // Keeps the game running when backgrounded and stops the screen from sleeping.
         Application.runInBackground = true;
-        Screen.sleepTimeout = -1;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         DontDestroyOnLoad(gameObject);
         PlayBackgroundSound();
     }

@@ -65,10 +65,10 @@ public class TutorialManager : MonoBehaviour {
 
     public void OnBack() {
         if (FB.IsLoggedIn) {
-            Application.LoadLevel(2);
+            Application.LoadLevel((int)GameLevel.Home);
         }
         else {
-            Application.LoadLevel(1);
+            Application.LoadLevel((int)GameLevel.Login);
         }
     }
 
@@ -143,7 +143,7 @@ public class TutorialManager : MonoBehaviour {
     }
 
     public void OnMainMenu() {
-        Application.LoadLevel(0);
+        Application.LoadLevel((int)GameLevel.Splash);
     }
 
     /// <summary>

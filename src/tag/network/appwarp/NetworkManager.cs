@@ -354,11 +354,11 @@ namespace tag.network.appwarp
 
         void OnApplicationPause(bool pause)
         {
-            // When pausing outside scene 2 and with the in-app panel hidden, the app reloads scene
-            // 2 if logged in to Facebook, otherwise scene 0.
-            if (pause && (Application.loadedLevel != 2) && !UIManager.Instance.inAppPanel.gameObject.activeSelf)
+            // When pausing outside the home scene and with the in-app panel hidden, the app reloads
+            // the home scene if logged in to Facebook, otherwise the menu.
+            if (pause && (Application.loadedLevel != (int)GameLevel.Home) && !UIManager.Instance.inAppPanel.gameObject.activeSelf)
             {
-                Application.LoadLevel(FB.IsLoggedIn ? 2 : 0);
+                Application.LoadLevel(FB.IsLoggedIn ? (int)GameLevel.Home : (int)GameLevel.Splash);
             }
         }
 
@@ -575,9 +575,9 @@ namespace tag.network.appwarp
             }
             else
             {
-                // A failed connect shows the connection-lost panel in every scene except index 2,
-                // and marks the connection as not done.
-                if (Application.loadedLevel != 2)
+                // A failed connect shows the connection-lost panel in every scene except the home
+                // scene, and marks the connection as not done.
+                if (Application.loadedLevel != (int)GameLevel.Home)
                 {
                     print("Change Scene");
                     InGameUIManagerScript.instance.connectionLostPanel.gameObject.SetActive(true);
