@@ -26,7 +26,7 @@ public class MainMenuManagerScript : MonoBehaviour
 		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		checkForNetwork();
 		// Drops any existing game-server connection whenever the menu scene starts.
-		Singleton<NetworkManager>.Instance.Disconnect();
+		NetworkManager.Instance.Disconnect();
 	}
 
     private void Update()

@@ -34,7 +34,7 @@ public class SettingsView : MonoBehaviour {
 		/// </summary>
 		public void OnLogOut(){
 				FB.Logout();
-				Singleton<NetworkManager>.Instance.Disconnect ();
+				NetworkManager.Instance.Disconnect ();
 				FacebookLoginScript.Instance.isChatObjectInitialized = false;
 				DataManagerScript.setIsFaceBookLoggedIn (false);
 				Destroy(FacebookLoginScript.Instance.gameObject);

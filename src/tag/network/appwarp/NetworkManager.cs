@@ -51,7 +51,7 @@ namespace tag.network.appwarp
 
         public static event OnNetworkChatReceived onNetworkChatReceived;
 
-        public delegate void OnLeaveRoom(string isLeave);
+        public delegate void OnLeaveRoom(string playerId);
 
         public static event OnLeaveRoom onLeaveRoom;
 
@@ -161,11 +161,11 @@ namespace tag.network.appwarp
             }
         }
 
-        public void RaiseOnLeaveRoom(string isLeave)
+        public void RaiseOnLeaveRoom(string playerId)
         {
             if (onLeaveRoom != null)
             {
-                onLeaveRoom(isLeave);
+                onLeaveRoom(playerId);
             }
         }
 
@@ -374,7 +374,7 @@ namespace tag.network.appwarp
                 {
                     debugString = string.Empty;
                 }
-                GUI.Label(new Rect(10f, 50f, Screen.width * 0.5f, (float)Screen.height), debugString);
+                GUI.Label(new Rect(10f, 50f, Screen.width * 0.5f, Screen.height), debugString);
             }
         }
 
@@ -789,9 +789,9 @@ namespace tag.network.appwarp
         public void onJoinRoomDone(RoomEvent eventObj)
         {
             Log("onJoinRoomDone : " + eventObj.getResult());
-            // Result 0 is success and yields the joined Room; any other result raises onRoomJoined
+            // Success yields the joined Room; any other result raises onRoomJoined
             // with null.
-            if (eventObj.getResult() == 0)
+            if (eventObj.getResult() == WarpResponseResultCode.SUCCESS)
             {
                 RaiseOnRoomJoined(new Room(eventObj.getData().getId(), eventObj.getData().getName()));
             }
@@ -814,9 +814,9 @@ namespace tag.network.appwarp
         public void onLeaveRoomDone(RoomEvent eventObj)
         {
             Log("onLeaveRoomDone : " + eventObj.getResult());
-            // Result 0 is success; listeners get this player's id on success and an empty string
+            // Listeners get this player's id on success and an empty string
             // on failure.
-            if (eventObj.getResult() == 0)
+            if (eventObj.getResult() == WarpResponseResultCode.SUCCESS)
             {
                 // When this player is the only one in playerList, the flag is forced on so the
                 // room is not subscribed to again below.
@@ -874,7 +874,7 @@ namespace tag.network.appwarp
                 // local id, name and index are used.
                 if (eventObj.getJoinedUsers() == null)
                 {
-                    GameManager.Instance.SetPlayerCustomProperty(FB.IsLoggedIn ? FB.UserId : Singleton<NetworkManager>.Instance.playerId, FB.IsLoggedIn ? FacebookLoginScript.Instance._fbFullName : DataManagerScript.getCurrentPlayerName(), 0, FB.IsLoggedIn ? -1 : DataManagerScript.getCurrentPlayerIndex(), FB.IsLoggedIn ? FacebookLoginScript.Instance.profilePicLink : string.Empty, Consts.totalHandsPlayed, Consts.totalHandsWon);
+                    GameManager.Instance.SetPlayerCustomProperty(FB.IsLoggedIn ? FB.UserId : Instance.playerId, FB.IsLoggedIn ? FacebookLoginScript.Instance._fbFullName : DataManagerScript.getCurrentPlayerName(), 0, FB.IsLoggedIn ? -1 : DataManagerScript.getCurrentPlayerIndex(), FB.IsLoggedIn ? FacebookLoginScript.Instance.profilePicLink : string.Empty, Consts.totalHandsPlayed, Consts.totalHandsWon);
                 }
             }
         }
@@ -887,7 +887,7 @@ namespace tag.network.appwarp
         public void onUpdatePropertyDone(LiveRoomInfoEvent eventObj)
         {
             Log("onUpdatePropertyDone : " + eventObj.getResult());
-            if (eventObj.getResult() == 0)
+            if (eventObj.getResult() == WarpResponseResultCode.SUCCESS)
             {
                 Log("UpdateProperty event received with success status");
             }
@@ -1033,24 +1033,24 @@ namespace tag.network.appwarp
             }
         }
 
-        public void onUserPaused(string a, bool b, string c)
+        public void onUserPaused(string locid, bool isLobby, string username)
         {
         }
 
-        public void onUserResumed(string a, bool b, string c)
+        public void onUserResumed(string locid, bool isLobby, string username)
         {
         }
 
         /// <summary>
-        /// The third argument is handed on as the game starter to onGameStart.
+        /// The next turn's user is handed on as the game starter to onGameStart.
         /// </summary>
-        public void onGameStarted(string a, string b, string c)
+        public void onGameStarted(string sender, string roomId, string nextTurn)
         {
-            Log("Game Started By : " + a + " From Room : " + b + " And next turn user : " + c);
-            RaiseOnGameStart(c);
+            Log("Game Started By : " + sender + " From Room : " + roomId + " And next turn user : " + nextTurn);
+            RaiseOnGameStart(nextTurn);
         }
 
-        public void onGameStopped(string a, string b)
+        public void onGameStopped(string sender, string roomId)
         {
             Log("***** Game Stopped");
             RaiseOnGameStopped();
