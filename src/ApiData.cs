@@ -125,9 +125,8 @@ public class ApiData : MonoBehaviour {
 	/// <returns>The daily bonus value.</returns>
 	/// <param name="totalChips">Total chips.</param>
 	private int getDailyBonusValue(long totalChips){
-		int percentageValue = UnityEngine.Random.Range (10, 15);
-		float a = (float)totalChips * ((float)UnityEngine.Random.Range (10, 15)/100.0f);
-		int chipsValue = ((int)a / 1000)*1000;
+		float percentOfChips = totalChips * (UnityEngine.Random.Range (10, 15)/100.0f);
+		int chipsValue = ((int)percentOfChips / 1000)*1000;
 
 		if(chipsValue < 10000){
 			chipsValue = 10000;

@@ -126,10 +126,10 @@ public class ChatManagerScript : MonoBehaviour {
     /// </summary>
     IEnumerator SliderAnimation(float sliderValue)
     {
-        float temp = 0;
-        while (temp < 1) {
-            temp += Time.deltaTime;
-            expLevelSlider.value = Mathf.Lerp(expLevelSlider.value, sliderValue, temp);
+        float elapsed = 0;
+        while (elapsed < 1) {
+            elapsed += Time.deltaTime;
+            expLevelSlider.value = Mathf.Lerp(expLevelSlider.value, sliderValue, elapsed);
             yield return 0;
         }
         expLevelSlider.value = sliderValue;

@@ -61,8 +61,7 @@ public class Client
 
 	public string GetSerializedData()
 	{
-		string userData =Newtonsoft.Json.JsonConvert.SerializeObject(this);
-		return userData;
+		return Newtonsoft.Json.JsonConvert.SerializeObject(this);
 	}
 
     

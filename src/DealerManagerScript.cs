@@ -198,21 +198,21 @@ public class DealerManagerScript : MonoBehaviour {
 	public void setDealerFromRoomPropety(){
 	}
 	
-	public void checkChipsToChangeDealer(GameObject index) {
-		int tempIndex = int.Parse (index.transform.name);
-		if (GameManager.Instance.localPlayerRef.GetComponent<PlayerScript>().getChipsValue () >= dealerChipsValue [tempIndex]) {
+	public void checkChipsToChangeDealer(GameObject dealerButton) {
+		int dealerIndex = int.Parse (dealerButton.transform.name);
+		if (GameManager.Instance.localPlayerRef.GetComponent<PlayerScript>().getChipsValue () >= dealerChipsValue [dealerIndex]) {
 			// Picking the current dealer returns before any chips are taken.
-			if (tempIndex == currentDealerIndex) {
+			if (dealerIndex == currentDealerIndex) {
 				return;
 			}
 			// Chips are deducted locally before the room property update and the broadcast are
 			// sent.
-			GameManager.Instance.localPlayerRef.GetComponent<PlayerScript>().deductChipsValue (dealerChipsValue [tempIndex]);
+			GameManager.Instance.localPlayerRef.GetComponent<PlayerScript>().deductChipsValue (dealerChipsValue [dealerIndex]);
 			hideChangeDealerPane ();
-			NetworkManager.Instance.UpdateRoomPropertyForDealer (tempIndex);
+			NetworkManager.Instance.UpdateRoomPropertyForDealer (dealerIndex);
 			
 			CutPattiChangeDealer changeDealer = new CutPattiChangeDealer();
-			changeDealer.dealerAmount = dealerChipsValue[tempIndex];
+			changeDealer.dealerAmount = dealerChipsValue[dealerIndex];
 			ServerChat sChat = new ServerChat (NetworkMessageState.ChangeDealer, JsonConvert.SerializeObject (changeDealer));
 			NetworkManager.Instance.SendPublicChat (JsonConvert.SerializeObject (sChat));
 		}
@@ -244,16 +244,16 @@ public class DealerManagerScript : MonoBehaviour {
 		GameManager.Instance.GetPlayerByPlayerID (playerId).deductChipsValue (tipAmount);
 		GameObject tipAmountObject = (GameObject)Instantiate (tipPrefeb);
 		tipAmountObject.GetComponent<TextMesh>().text = string.Empty + tipAmount;
-		PlayerScript temp = GameManager.Instance.GetPlayerByPlayerID (playerId);
-		tipAmountObject.transform.position = temp.transform.position;
-		Vector3 v = dealerSpriteGamePlay.transform.position;
-		v.z = -5.0f;
+		PlayerScript player = GameManager.Instance.GetPlayerByPlayerID (playerId);
+		tipAmountObject.transform.position = player.transform.position;
+		Vector3 toPos = dealerSpriteGamePlay.transform.position;
+		toPos.z = -5.0f;
 		// The chip flies for 1.5 seconds and is destroyed at 1.6, after it arrives.
-		iTween.MoveTo(tipAmountObject, v, 1.5f);
+		iTween.MoveTo(tipAmountObject, toPos, 1.5f);
 		// Only the first whitespace-separated word of the name is used.
-		string userNameTemp = temp.playerName.Split()[0];
+		string userName = player.playerName.Split()[0];
 		
-		StartCoroutine (displayMessgeDealer("Thanks for the tip, " + userNameTemp + " !"));
+		StartCoroutine (displayMessgeDealer("Thanks for the tip, " + userName + " !"));
 		Destroy(tipAmountObject, 1.6f);
 	}
 

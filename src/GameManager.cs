@@ -310,14 +310,14 @@ public class GameManager : MonoBehaviour
         double[] BootSlab = { 1000, 10000, 50000,100000,500000,1000000,2500000,5000000,10000000,50000000 };
         int[] BootAmount = { 20, 50, 100, 500, 750, 1000, 5000, 10000, 20000, 50000 };
         int index = 0;
-        int index2 = 0;
+        int bootAmount = 0;
 
         // At or above the top slab (50,000,000), the loop would find no bound, so the largest boot
         // of 50000 is used directly.
         if (NumberOfChips >= BootSlab[BootSlab.Length - 1])
         {
             index = BootSlab.Length;
-            index2 = BootAmount[BootAmount.Length - 1];
+            bootAmount = BootAmount[BootAmount.Length - 1];
         }
         else
         {
@@ -326,13 +326,13 @@ public class GameManager : MonoBehaviour
                 if (NumberOfChips < BootSlab[i])
                 {
                     index = i;
-                    index2 = BootAmount[index];
+                    bootAmount = BootAmount[index];
                     break;
                 }
             }
         }
 
-        return index2;
+        return bootAmount;
     }
 	
 	public void GenerateDealerCard(int dealerCardNum)
@@ -466,7 +466,7 @@ public class GameManager : MonoBehaviour
 				newIndex = player.positionIndex - seatDifference;
 			}
 			
-			player.transform.position = (Vector3)positionList[newIndex].position - new Vector3(0,0,positionList[newIndex].position.z);
+			player.transform.position = positionList[newIndex].position - new Vector3(0,0,positionList[newIndex].position.z);
 			player.localSeatIndex	  = newIndex;
 			player.checkForCardPositions();
 		}
@@ -492,7 +492,7 @@ public class GameManager : MonoBehaviour
 			{
 				newIndex = player.positionIndex - moveSteps;
 			}
-			player.transform.position = (Vector3)positionList[newIndex].position - new Vector3(0,0,positionList[newIndex].position.z);
+			player.transform.position = positionList[newIndex].position - new Vector3(0,0,positionList[newIndex].position.z);
 			player.localSeatIndex	  = newIndex;
 			player.checkForCardPositions();
 		}
@@ -502,7 +502,7 @@ public class GameManager : MonoBehaviour
 	{
 		for(int i = 0; i < playerList.Count; i++)
 		{
-			playerList[i].transform.position = (Vector3)positionList[playerList[i].positionIndex].position 
+			playerList[i].transform.position = positionList[playerList[i].positionIndex].position 
 				- new Vector3(0, 0, positionList[playerList[i].positionIndex].position.z);
 		}
 	}

@@ -74,12 +74,12 @@ public class InviteFriendInfo : MonoBehaviour {
     }
     IEnumerator SetPic()
     {
-        WWW url = new WWW(imageUrl);
-        yield return url;
+        WWW www = new WWW(imageUrl);
+        yield return www;
 
         if (profilePic != null)
         {
-            Sprite newSprite = Sprite.Create(url.texture, new Rect(0, 0, url.texture.width, url.texture.height), new Vector2(0, 1));
+            Sprite newSprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0, 1));
             profilePic.mainTexture = newSprite.texture;
 
             SetProfilePictureToList(newSprite.texture);

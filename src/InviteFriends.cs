@@ -162,7 +162,7 @@ public class InviteFriends : MonoBehaviour
 
         if (isRequestButtonEnable == false)
         {
-            GameObject requestImg = Instantiate(friendInvitationPrefab) as GameObject;
+            Instantiate(friendInvitationPrefab);
             isRequestButtonEnable = true;
         }
 

@@ -88,17 +88,17 @@ public class LeaderboardManager : MonoBehaviour
 	private void addFriendToFriendsPanel(string fbId,string fbName,Texture profilePic = null)
 	{
 		GameObject newPlayer = Instantiate (facebookFriendInfoPrefab) as GameObject;
-		var form = newPlayer.GetComponent<LeaderboardObj>();
-		form.leaderboardObjFbID = fbId;
-        form.leaderboardObjName.text = fbName;
+		var leaderboardObj = newPlayer.GetComponent<LeaderboardObj>();
+		leaderboardObj.leaderboardObjFbID = fbId;
+        leaderboardObj.leaderboardObjName.text = fbName;
 			
 		// The chips request starts at once and the row is kept under dummyParent until sortList
 		// moves it into the grid.
-		form.GetPlayerLeaderboardChips();
+		leaderboardObj.GetPlayerLeaderboardChips();
 			
 		newPlayer.name = fbName;
-		form.leaderboardObjPic.mainTexture = profilePic; 
-		leaderboardObjectList.Add (form);
+		leaderboardObj.leaderboardObjPic.mainTexture = profilePic; 
+		leaderboardObjectList.Add (leaderboardObj);
 		newPlayer.transform.parent = dummyParent;
 		newPlayer.transform.localScale = Vector3.one;
 	}

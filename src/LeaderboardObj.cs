@@ -70,11 +70,9 @@ public class LeaderboardObj : MonoBehaviour
         form.AddField(Constants.FIELD_API_KEY, Constants.API_KEY);
         form.AddField(Constants.FIELD_FACEBOOK_ID, leaderboardObjFbID);
 
-        string URL = Constants.URL_GET_CHIPS;
-        byte[] data = form.data;
-		var w = new WWW(URL, data);
-        yield return w;
-        GetChipsResponseReceived(w);
+		var www = new WWW(Constants.URL_GET_CHIPS, form.data);
+        yield return www;
+        GetChipsResponseReceived(www);
     }
 
     private void GetChipsResponseReceived(WWW www)
@@ -84,13 +82,13 @@ public class LeaderboardObj : MonoBehaviour
             FBSceneInfoManager.getInstance().panelLeaderBoard.leaderBoardListCounter++;
         else
             LeaderboardManager.instance.inGameLeaderBoardListCounter++;
-        // A failed or non-JSON reply gives no N and is read as an error: the row shows "0".
-        var N = Json.Deserialize(www.text) as IDictionary;
+        // A failed or non-JSON reply gives no result and is read as an error: the row shows "0".
+        var result = Json.Deserialize(www.text) as IDictionary;
 
-        var myData = N?["data"] as List<object>;
-        string responseValue = N?[Constants.JSON_RESPONSE_KEY].ToString();
+        var myData = result?["data"] as List<object>;
+        string responseValue = result?[Constants.JSON_RESPONSE_KEY].ToString();
 
-        string responseMessage = N?[Constants.JSON_MESSAGE_KEY].ToString();
+        string responseMessage = result?[Constants.JSON_MESSAGE_KEY].ToString();
         if (responseValue == Constants.RESPONSE_SUCCESS_KEY)
         {
             // Chips are read only on a success value with an empty message; any other reply shows

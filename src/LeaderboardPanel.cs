@@ -94,21 +94,21 @@ public class LeaderboardPanel : MonoBehaviour
 	/// <summary>
 	/// Parses the label text, so every row needs a numeric label. The list must not be empty.
 	/// </summary>
-	void removeHeighesthipsHoldingPlayer()
+	void removeHighestChipsHoldingPlayer()
 	{
 		long topChips = long.Parse(leaderBoardObjectList [0].leaderboardObjChips.text);
-		int tempIndex = 0;
+		int topIndex = 0;
 		for(int i = 0; i < leaderBoardObjectList.Count;i++)
 		{
 			if(long.Parse(leaderBoardObjectList [i].leaderboardObjChips.text) > topChips)
 			{ 
-				tempIndex = i;
+				topIndex = i;
 				topChips = long.Parse(leaderBoardObjectList [i].leaderboardObjChips.text);
 			}
 		}
 		// Renames the top row with a running number before dropping it from the list.
-		leaderBoardObjectList[tempIndex].name = "" + nameCounter;
-		leaderBoardObjectList.Remove(leaderBoardObjectList[tempIndex]);
+		leaderBoardObjectList[topIndex].name = "" + nameCounter;
+		leaderBoardObjectList.Remove(leaderBoardObjectList[topIndex]);
 		nameCounter += 1;
 	}
 }

@@ -5,7 +5,7 @@ public class PublicChatButtonScript : MonoBehaviour {
 	public GameObject targetObject;
 	public string methodToCall;
 	Vector3 originalScale;
-	Vector3 newSclae;
+	Vector3 pressedScale;
 
 	void Start ()
     {
@@ -19,7 +19,7 @@ public class PublicChatButtonScript : MonoBehaviour {
     void OnEnable()
     {
         originalScale = transform.localScale;
-        newSclae = transform.localScale - new Vector3(0.1f, 0.1f, 0);
+        pressedScale = transform.localScale - new Vector3(0.1f, 0.1f, 0);
     }
 
 	void setButtons() {
@@ -30,7 +30,7 @@ public class PublicChatButtonScript : MonoBehaviour {
     {
 		if (Input.GetMouseButtonDown(0))
         {
-			transform.localScale = newSclae;
+			transform.localScale = pressedScale;
 			// The click fires 0.1 s after the press, not on release.
 			Invoke("ButtonClicked",0.1f);
 		} else if(Input.GetMouseButtonUp(0))

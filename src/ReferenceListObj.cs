@@ -54,11 +54,8 @@ public class ReferenceListObj : MonoBehaviour {
     }
 
     IEnumerator SetProfilePic(string imageURL) {
-        string stringToDownload = string.Empty;
-        stringToDownload = imageURL;
-        WWW url = null;
-        url = new WWW(stringToDownload);
-        yield return url;
-        referalPlayerImage.mainTexture = url.texture;
+        WWW www = new WWW(imageURL);
+        yield return www;
+        referalPlayerImage.mainTexture = www.texture;
     }
 }

@@ -128,7 +128,7 @@ public class TutorialManager : MonoBehaviour {
     }
 
     public void OnDecrese() {
-        currentbetAmount = (int)currentbetAmount / 2;
+        currentbetAmount = currentbetAmount / 2;
         ActiveDeactiveButton(decreseButton, increseButton);
         betAmount.text = currentbetAmount.ToString();
     }
@@ -194,28 +194,28 @@ public class TutorialManager : MonoBehaviour {
         StartCoroutine(MoveBetAmount(playerAmountText.transform.position, "1000"));
         StartCoroutine(MoveBetAmount(robotAmountText.transform.position, "1000"));
 
-        StartCoroutine(Test());
+        StartCoroutine(DealHighCards());
     }
 
     IEnumerator MoveBetAmount(Vector3 pos, string textValue) {
-        GameObject g = Instantiate(messageText.gameObject,pos,Quaternion.identity) as GameObject;
-        g.GetComponent<TextMesh>().text = textValue;
+        GameObject amount = Instantiate(messageText.gameObject,pos,Quaternion.identity) as GameObject;
+        amount.GetComponent<TextMesh>().text = textValue;
         float i = 0;
         // The lerp stops near 17% progress, so the text ends close to but not exactly on the pot.
         while (i < 0.17f) {
             i += Time.deltaTime * 0.10f;
-            g.transform.position = Vector3.Lerp(g.transform.position, potAmountText.transform.position, i);
+            amount.transform.position = Vector3.Lerp(amount.transform.position, potAmountText.transform.position, i);
             yield return 0;
         }
         // Pot is set to two boots of 1000; both movers write the same value.
         potAmountText.text = "2000";
-        Destroy(g);
+        Destroy(amount);
     }
 
     /// <summary>
     /// Deals one card each to decide who plays first, robot first then player.
     /// </summary>
-    IEnumerator Test() {
+    IEnumerator DealHighCards() {
         yield return new WaitForSeconds(2.5f);
         GenerateCard(robotCardParent.transform.position);
 
@@ -239,19 +239,19 @@ public class TutorialManager : MonoBehaviour {
     void GenerateCard(Vector3 positionToMove) {
         // A card is encoded as suit digit followed by rank 0–12, e.g. "312"; redrawing avoids
         // duplicates.
-        int number = Random.Range(0, 4);
-        int number2 = Random.Range(0,13);
+        int suit = Random.Range(0, 4);
+        int rank = Random.Range(0,13);
 
-        string _currentNumber = number.ToString() + number2.ToString();
+        string _currentNumber = suit.ToString() + rank.ToString();
 
         while (GeneratedNumbers.Contains(_currentNumber)) {
-            number = Random.Range(0, 4);
-            number2 = Random.Range(0, 13);
-            _currentNumber = number.ToString() + number2.ToString();
+            suit = Random.Range(0, 4);
+            rank = Random.Range(0, 13);
+            _currentNumber = suit.ToString() + rank.ToString();
         }
         GeneratedNumbers.Add(_currentNumber);
 
-        switch (number) {
+        switch (suit) {
             case 0:
                 currentList = heart;
                 break;
@@ -266,25 +266,25 @@ public class TutorialManager : MonoBehaviour {
                 break;
         }
 
-        GameObject g = Instantiate(cardPrefab.gameObject, potAmountText.transform.position, Quaternion.identity) as GameObject;
+        GameObject card = Instantiate(cardPrefab.gameObject, potAmountText.transform.position, Quaternion.identity) as GameObject;
         // Each suit list must hold 13 sprites in rank order.
-        g.GetComponent<SpriteRenderer>().sprite = currentList[number2];
-        g.SetActive(false);
-        currentCards.Add(g);
-        StartCoroutine(DecidePlayerTurn(g.transform, positionToMove));
+        card.GetComponent<SpriteRenderer>().sprite = currentList[rank];
+        card.SetActive(false);
+        currentCards.Add(card);
+        StartCoroutine(DecidePlayerTurn(card.transform, positionToMove));
     }
 
     void CompareCard() {
         // The suit is one digit, so the rank is everything after the first character.
-        int _p1 = int.Parse(GeneratedNumbers[0].Substring(0, 1));
-        int _v1 = int.Parse(GeneratedNumbers[0].Substring(1));
-        int _p2 = int.Parse(GeneratedNumbers[1].Substring(0, 1));
-        int _v2 = int.Parse(GeneratedNumbers[1].Substring(1));
+        int robotSuit = int.Parse(GeneratedNumbers[0].Substring(0, 1));
+        int robotRank = int.Parse(GeneratedNumbers[0].Substring(1));
+        int playerSuit = int.Parse(GeneratedNumbers[1].Substring(0, 1));
+        int playerRank = int.Parse(GeneratedNumbers[1].Substring(1));
 
         // Equal ranks fall back to the suit index; a higher rank or suit gives the robot the first
         // turn.
-        if (_v1 == _v2) {
-            if (_p1 > _p2) {
+        if (robotRank == playerRank) {
+            if (robotSuit > playerSuit) {
                 currentTurn = 0;
                 WinnerDecide("Robot");
             }
@@ -293,7 +293,7 @@ public class TutorialManager : MonoBehaviour {
                 WinnerDecide("Player");
             }
         }
-        else if (_v1 > _v2) {
+        else if (robotRank > playerRank) {
             currentTurn = 0;
             WinnerDecide("Robot");
         }
@@ -311,23 +311,23 @@ public class TutorialManager : MonoBehaviour {
     }
 
     void GenerateCardDynamic(Vector3 pos, bool isMiddleCard = false) {
-        int number = Random.Range(0, 4);
-        int number2 = Random.Range(0,13);
+        int suit = Random.Range(0, 4);
+        int rank = Random.Range(0,13);
 
-        string _currentNumber = number.ToString() + number2.ToString();
+        string _currentNumber = suit.ToString() + rank.ToString();
 
         while (GeneratedNumbers.Contains(_currentNumber)) {
-            number = Random.Range(0, 4);
-            number2 = Random.Range(0, 13);
-            _currentNumber = number.ToString() + number2.ToString();
+            suit = Random.Range(0, 4);
+            rank = Random.Range(0, 13);
+            _currentNumber = suit.ToString() + rank.ToString();
         }
 
         GeneratedNumbers.Add(_currentNumber);
 
         if (isMiddleCard)
-            middleCardNumber = number2;
+            middleCardNumber = rank;
 
-        switch (number) {
+        switch (suit) {
             case 0:
                 currentList = heart;
                 break;
@@ -342,13 +342,13 @@ public class TutorialManager : MonoBehaviour {
                 break;
         }
 
-        GameObject g = Instantiate(cardPrefab.gameObject, potAmountText.transform.position, Quaternion.identity) as GameObject;
-        g.GetComponent<SpriteRenderer>().sprite = currentList[number2];
+        GameObject card = Instantiate(cardPrefab.gameObject, potAmountText.transform.position, Quaternion.identity) as GameObject;
+        card.GetComponent<SpriteRenderer>().sprite = currentList[rank];
         
-        StartCoroutine(MoveCard(g.transform, pos,isMiddleCard));
+        StartCoroutine(MoveCard(card.transform, pos,isMiddleCard));
         if (!isMiddleCard) {
             // A card with the middle card's rank ends the game; the player whose turn it is wins.
-            if (number2 == middleCardNumber) {
+            if (rank == middleCardNumber) {
                 isGameOver = true;
                 if (currentTurn == 0) {
                     messageText.text = "Robot Won The Game";
@@ -415,10 +415,10 @@ public class TutorialManager : MonoBehaviour {
         panelGameComplete.SetActive(true);
     }
 
-    IEnumerator SetStatusMessage(int i, string message) {
+    IEnumerator SetStatusMessage(int turn, string message) {
         yield return 0;
         // Robot messages clear after 1.5 s while player messages stay.
-        if (i == 0) {
+        if (turn == 0) {
             robotStatusMessage.text = message;
             yield return new WaitForSeconds(1.5f);
             robotStatusMessage.text = string.Empty;
