@@ -3,7 +3,7 @@ using tag.network.appwarp;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Scene 3, the table (jobs 15-26, 29). Other players and the game's own server are Peers.</summary>
+/// <summary>Scene 3, the table. Other players and the game's own server are Peers.</summary>
 public class TableTests
 {
 	static GameManager Table => GameManager.Instance;
